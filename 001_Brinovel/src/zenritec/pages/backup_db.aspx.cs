@@ -1,0 +1,27 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using DevExpress.Web;
+using System.Web.UI.DataVisualization.Charting;
+using DevExpress.XtraPrinting.Drawing;
+
+public partial class pages_backup_db : PageBase
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            this.VerifyPermission(23);
+            if (!pageAdd)
+            {
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+                return;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using DevExpress.Web;
+using System.Web.UI.DataVisualization.Charting;
+using DevExpress.XtraPrinting.Drawing;
+
+public partial class pages_logs : PageBase
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+    }
+}
