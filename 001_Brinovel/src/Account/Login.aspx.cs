@@ -47,10 +47,10 @@ public partial class Login : PageBase
         string check_ver = conn.excute_query("select name from app_ver where name='"+DB.fun.app_ver+"'");
         if (Application["db_date"] == null || check_ver == null || check_ver != DB.fun.app_ver || Application["db_date"].ToString() != DateTime.Now.ToShortDateString())
         {
-            conn.read_xml_file(Server.MapPath(@"\sql\sql.xml"));
-            conn.read_xml_file(Server.MapPath(@"\sql\fn.xml"));  
-            conn.read_xml_file(Server.MapPath(@"\sql\all.xml"));  
-            conn.read_xml_file(Server.MapPath(@"\sql\tree.xml"));  
+            conn.read_xml_file(Server.MapPath("~/sql/sql.xml"));
+            conn.read_xml_file(Server.MapPath("~/sql/fn.xml"));  
+            conn.read_xml_file(Server.MapPath("~/sql/all.xml"));  
+            conn.read_xml_file(Server.MapPath("~/sql/tree.xml"));  
             Application["db_date"] = DateTime.Now.ToShortDateString();
         }
         if ( Application["block_date"] == null || !DB.fun.block_done  || Application["block_date"].ToString() != DateTime.Now.ToShortDateString())

@@ -61,7 +61,7 @@ public partial class userControls_contacts : ControlBase
                     ASPxLabel_error.Text = "*تأكد من إتصالك بالإنترنت*";
 
                 }
-                if (db.send_request(mohaseb.DB.fun.imei, cus_name_add.Text, cus_gsm_add.Text))
+                if (db.send_request(DB.fun.imei, cus_name_add.Text, cus_gsm_add.Text))
                 {
                     ASPxLabel_error.Text = "*تم تسجيل طلبك بنجاح*";
                 }
@@ -91,7 +91,7 @@ public partial class userControls_contacts : ControlBase
                 else
                 {
                     ASPxLabel_error.Text = "تم الإشتراك بنجاح حتى تاريخ :" + new_code;
-                    string code2 = "SUCESS" + mohaseb.DB.fun.imei;
+                    string code2 = "SUCESS" + DB.fun.imei;
                     ASPxLabel_error.ForeColor = System.Drawing.Color.Blue;
                     
                     db.excute_query("delete from hd_valid where f1='" + DB.fun.imei + "'");

@@ -8,7 +8,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using Npgsql;
 using System.Data.Odbc;
 using System.Configuration;
 using System.Collections;
@@ -30,11 +29,12 @@ using DevExpress.XtraPrintingLinks;
 using DevExpress.XtraPrinting;
 using System.Net.Mime;
 
-namespace Database
+namespace DB
 {
-	public class DbHelper
+	public class fun
 	{
 		public string conn_string ;
+		public fun() { conn_string = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString; }
 		public string query="";
 		public string exception = "";
 		public OdbcConnection conn2;
@@ -474,7 +474,7 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 			return id;
 		}
 
-		public int ExecuteTransaction(string[] sql_s)
+		public int ExecuteTransaction(params string[] sql_s)
 		{
 			int ret = 0;
 			using (OdbcConnection conn = new OdbcConnection(conn_string))
@@ -492,6 +492,7 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 					comm.Transaction = trans_w;
 					for (int i=0;i<sql_s.Length;++i)
 					{
+						if (string.IsNullOrEmpty(sql_s[i])) continue;
 						comm.CommandText=sql_s[i];
 						comm.ExecuteNonQuery();
 					}
@@ -605,10 +606,10 @@ where a.unit_id = b.id and a.item_id=c.id and c.comp_id='{2}'
 			return dt;
 		}
 
-		public string get_doc_tr_id2()
-		{
+		public string doc_tr_id2
+		{ get {
 			return excute_query("select max(COALESCE(p_id,0)::numeric)+1  from transactions");
-		}
+		} }
 
 		public void recreate_items_calc()
 		{
@@ -677,13 +678,13 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 			return ret;
 		}
 
-		public int get_bill_tr_id()
-		{
+		public int bill_tr_id
+		{ get {
 			int id=0;
 			string sql="select COALESCE(max(a.id),0)+1   as _id from bills a  ";
 			id= int.Parse(excute_query(sql));
 			return id;
-		}
+		} }
 
 		public int get_bill_tr_id(int tr_type,int is_back,string br_id)
 		{
@@ -729,7 +730,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 			{
 			if(!(check_internet()))return;
             
-		        var client = new RestClient("http://203.0.113.4");
+		        var client = new RestClient(ConfigurationManager.AppSettings["mac_check_server"]);
 	         	RestRequest req = new RestRequest("abd3/v1/imei/{_ID_}/check", Method.GET);
 				req.AddParameter("code",code);
 				req.AddUrlSegment("_ID_",mac);
@@ -803,7 +804,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 			{
 			if(!(check_internet()))return;
             
-		        var client = new RestClient("http://licensing.example");
+		        var client = new RestClient(ConfigurationManager.AppSettings["licence_server"]);
 	         	RestRequest req = new RestRequest("inv/v1/black_list/{_ID_}/{_AID_}/check", Method.GET);
 				req.AddUrlSegment("_ID_",mac);
 				req.AddUrlSegment("_AID_",mac);
@@ -856,7 +857,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
             {
             if(!(check_internet()))return;
             
-		        var client = new RestClient("http://licensing.example");
+		        var client = new RestClient(ConfigurationManager.AppSettings["licence_server"]);
 	         	RestRequest req = new RestRequest("inv/v1/imei/notify/{_ID_}", Method.GET);
 				req.AddUrlSegment("_ID_","3");
 				req.RequestFormat=DataFormat.Json;
@@ -905,7 +906,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
             if(!(check_internet()))
                     return false;
 
-            var client = new RestClient("http://licensing.example");
+            var client = new RestClient(ConfigurationManager.AppSettings["licence_server"]);
             RestRequest req = new RestRequest("inv/v1/imei/request", Method.POST);
 							req.AddParameter("name",cus_name);
 							req.AddParameter("phone",cus_gsm);
@@ -959,7 +960,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 				if(!(check_internet()))
                 return "-1";
 
-            var client = new RestClient("http://licensing.example");
+            var client = new RestClient(ConfigurationManager.AppSettings["licence_server"]);
             RestRequest req = new RestRequest("inv/v1/imei/{_ID_}/check2", Method.GET);
 				req.AddUrlSegment("_ID_",mac);
 				req.AddParameter("imei",mac);
@@ -1074,7 +1075,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 
 		}
 		
-		public static void WriteResponse(HttpResponse response, byte[] filearray, string type,string filename_)
+		public static void WriteResponse(System.Web.HttpResponse response, byte[] filearray, string type,string filename_)
 		{            
 			response.ClearContent();
 			response.Buffer = true;
