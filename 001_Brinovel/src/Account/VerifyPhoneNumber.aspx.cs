@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.AspNet.Identity;
@@ -7,6 +8,9 @@ using Mohaseb;
 
 public partial class VerifyPhoneNumber : System.Web.UI.Page
 {
+    // Mono's Page has no ModelState (.NET 4.5); this page binds no model, so it stays empty and valid.
+    private readonly System.Web.ModelBinding.ModelStateDictionary ModelState = new System.Web.ModelBinding.ModelStateDictionary();
+
     protected void Page_Load(object sender, EventArgs e)
     {
         var manager = Context.GetOwinContext().GetUserManager<ApplicationUserManager>();

@@ -71,8 +71,9 @@ public class CustomUserManager : UserManager<CustomUser>
         DB.fun db = new DB.fun();
         if (db.excute_query("select count(*) from users where username='" + sql_text(user.UserName) + "'") != "0")
             return IdentityResult.Failed("Name " + user.UserName + " is already taken.");
-        db.excute_query_update_del(string.Format(@"insert into users(username,pw,name,br_id,is_active,all_br)
-values('{0}','{1}','{0}',(select min(id) from branches where id>=0),1,0)", sql_text(user.UserName), sql_text(password)));
+        db.excute_query_update_del(string.Format(@"insert into users(username,pw,name,br_id,is_active,all_br,email)
+values('{0}','{1}','{0}',(select min(id) from branches where id>=0),1,0,'{2}')", sql_text(user.UserName), sql_text(password),
+            sql_text(user is ApplicationUser ? ((ApplicationUser)user).Email : null)));
         user.Id = db.excute_query("select id from users where username='" + sql_text(user.UserName) + "'");
         return user.Id == null ? IdentityResult.Failed("The user was not created.") : IdentityResult.Success;
     }

@@ -14,7 +14,10 @@ public static class UserSession
         HttpSessionState session = context.Session;
         string id = context.User == null ? null : context.User.Identity.GetUserId();
         if (string.IsNullOrEmpty(id))
-            return session["user_id"] != null;
+        {
+            session.Remove("user_id");
+            return false;
+        }
         if (session["user_id"] != null && session["user_id"].ToString() == id)
             return true;
         DataTable dt = new DB.fun().Get_Data("select a.id,a.br_id,b.comp_id from users a,branches b where a.br_id=b.id and a.id=" + long.Parse(id));
