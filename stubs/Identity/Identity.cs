@@ -80,6 +80,7 @@ namespace Microsoft.AspNet.Identity.Owin
     {
         public void SignIn(TUser user, bool isPersistent, bool rememberBrowser)
         {
+            FormsAuthentication.Initialize(); // else Timeout is still zero on the first sign-in after a start
             HttpContext context = HttpContext.Current;
             DateTime now = DateTime.Now;
             FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, user.UserName, now,
