@@ -532,6 +532,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		NewRowDefaults = null;
 		editErrors = null; rowError = null;
 		batchCommitted = true;
+		dataDirty = true;
 		if (was && CancelRowEditing != null) CancelRowEditing(this, EventArgs.Empty);
 	}
 	public void UpdateEdit()
