@@ -73,6 +73,7 @@ public class ASPxDataBaseUpdatedEventArgs : EventArgs
 	public ASPxDataBaseUpdatedEventArgs(int affected, Exception exception) { AffectedRecords = affected; Exception = exception; }
 	public int AffectedRecords { get; }
 	public Exception Exception { get; }
+	public bool ExceptionHandled { get; set; }
 }
 public class ASPxDataInsertedEventArgs : ASPxDataBaseUpdatedEventArgs
 {

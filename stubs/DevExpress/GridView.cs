@@ -605,7 +605,9 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 			if (v.CanInsert) v.Insert(values, (n, x) => { affected = n; ex = x; return true; });
 		}
 		dataDirty = true;
-		RowInserted?.Invoke(this, new ASPxDataInsertedEventArgs(affected, ex, values));
+		var done = new ASPxDataInsertedEventArgs(affected, ex, values);
+		RowInserted?.Invoke(this, done);
+		if (ex != null && !done.ExceptionHandled) { rowError = ex.Message; return false; }
 		return true;
 	}
 	bool DoUpdate(OrderedDictionary keys, OrderedDictionary oldValues, OrderedDictionary newValues)
@@ -621,7 +623,9 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 			if (v.CanUpdate) v.Update(keys, newValues, oldValues, (n, x) => { affected = n; ex = x; return true; });
 		}
 		dataDirty = true;
-		RowUpdated?.Invoke(this, new ASPxDataUpdatedEventArgs(affected, ex, keys, oldValues, newValues));
+		var done = new ASPxDataUpdatedEventArgs(affected, ex, keys, oldValues, newValues);
+		RowUpdated?.Invoke(this, done);
+		if (ex != null && !done.ExceptionHandled) { rowError = ex.Message; return false; }
 		return true;
 	}
 	bool DoDelete(OrderedDictionary keys, OrderedDictionary values)
