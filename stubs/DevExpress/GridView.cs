@@ -145,6 +145,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	void EnsureData()
 	{
 		if (dataLoaded && !dataDirty) return;
+		OnDataBinding(EventArgs.Empty); // binding by itself (DataSourceID) raises DataBinding too, as in DevExpress
 		LoadData();
 	}
 	void LoadData()
@@ -595,7 +596,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	{
 		var e = new ASPxDataInsertingEventArgs(values);
 		RowInserting?.Invoke(this, e);
-		if (e.Cancel) return false;
+		if (e.Cancel) { dataDirty = true; return false; } // handlers that write the change themselves cancel; the callback re-reads the data
 		int affected = 0; Exception ex = null;
 		var src = EditSource;
 		if (src != null)
@@ -611,7 +612,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	{
 		var e = new ASPxDataUpdatingEventArgs(keys, oldValues, newValues);
 		RowUpdating?.Invoke(this, e);
-		if (e.Cancel) return false;
+		if (e.Cancel) { dataDirty = true; return false; }
 		int affected = 0; Exception ex = null;
 		var src = EditSource;
 		if (src != null)
@@ -627,7 +628,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	{
 		var e = new ASPxDataDeletingEventArgs(keys, values);
 		RowDeleting?.Invoke(this, e);
-		if (e.Cancel) return false;
+		if (e.Cancel) { dataDirty = true; return false; }
 		int affected = 0; Exception ex = null;
 		var src = EditSource;
 		if (src != null)
@@ -815,8 +816,12 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		ChildControlsCreated = false;
 		EnsureChildControls();
 	}
+	// Values of the edit row's editors when they are rebuilt in the same request (e.g. DataBind in a callback).
+	Dictionary<string, object> keptValues;
+	string editorsFor;
 	protected override void CreateChildControls()
 	{
+		keptValues = Editors.Count > 0 && !IsBatch ? Editors.ToDictionary(kv => kv.Key.FieldName, kv => EditorValue(kv.Value)) : null;
 		Controls.Clear();
 		Editors.Clear();
 		childrenDirty = false;
@@ -871,10 +876,15 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		var defaults = NewRowDefaults;
 		var leaves = Leaves;
 		var cols = SettingsEditing.Mode == GridViewEditingMode.Inline || IsBatch ? leaves.OfType<GridViewDataColumn>() : DataColumns.Where(c => c.Visible);
+		string forKey = vi == -1 ? "\n" : KeyString(key);
+		var kept = editorsFor == forKey ? keptValues : null;
+		editorsFor = forKey;
 		foreach (var c in cols.ToList())
 		{
 			if (c.FieldName.Length == 0 || !c.EditFormVisible || (IsBatch && (c.ReadOnly || c.DataItemTemplate != null))) continue;
-			object v = row != null ? (row.Table.Columns.Contains(c.FieldName) ? row[c.FieldName] : null) : defaults != null ? defaults[c.FieldName] : null;
+			object v;
+			if (kept == null || !kept.TryGetValue(c.FieldName, out v))
+				v = row != null ? (row.Table.Columns.Contains(c.FieldName) ? row[c.FieldName] : null) : defaults != null ? defaults[c.FieldName] : null;
 			if (v is DBNull) v = null;
 			string id = (IsBatch ? "DXBatch_" : "DXEdit_") + System.Text.RegularExpressions.Regex.Replace(c.FieldName, "[^A-Za-z0-9_]", "_");
 			if (c.EditItemTemplate != null)

@@ -95,8 +95,8 @@ public partial class userControls_account_list : ControlBase
         fun f = define_db();
         string qu = string.Format(@"delete from customers where id>0 and id={0} and id_no={1}  
 and comp_id={2} and id not in (select cus_id from transactions)
-                and id not in (select t_cus_id from transactions) 
-                and id not in (select cus_id from bills)
+                and id not in (select t_cus_id from transactions where t_cus_id>0) 
+                and id not in (select cus_id from bills where cus_id>0)
 ", e.Keys["id"],e.Keys["id_no"], Session["comp_id"]);
         int res = f.ExecuteTransaction(qu);
         if (res>0) e.Cancel = true;
