@@ -161,7 +161,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		if (ids != null && ids != hookedSource) { hookedSource = ids; ids.DataSourceChanged += (s, e) => dataDirty = true; }
 		if (AutoGenerateColumns && ColumnList.Count == 0)
 			foreach (DataColumn c in table.Columns) ColumnList.Add(CreateAutoColumn(c.ColumnName));
-		dataLoaded = true; dataDirty = false; layoutDirty = true; childrenDirty = true;
+		dataLoaded = true; dataDirty = false; layoutDirty = true; childrenDirty |= !building; // children being built now are built from this data
 		totals.Clear();
 		foreach (var c in DataColumns) { var cb = c.PropertiesEdit as ComboBoxProperties; if (cb != null) cb.ResetLookup(); }
 	}
@@ -647,7 +647,12 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 
 	// ----- batch editing -----
 	string BatchName(string part) { return UniqueID + ":" + part; }
-	internal bool HasPendingBatch { get => IsBatch && !batchCommitted && Dx.Posted(this, BatchName("NC")) != null; }
+	internal bool HasPendingBatch { get => IsBatch && !batchCommitted && Dx.Posted(this, BatchName("NC")) != null && !InTargetCallbackPanel; }
+	/// <summary>A callback of an enclosing callback panel re-renders its content: the client's pending batch edits are dropped.</summary>
+	bool InTargetCallbackPanel
+	{
+		get { string t = Dx.Posted(this, "__EVENTTARGET"); for (Control c = Parent; c != null; c = c.Parent) if (c is ASPxCallbackPanel && c.UniqueID == t) return true; return false; }
+	}
 	string PostedCell(int vi, string field) { return Dx.Posted(this, BatchName("B" + vi.ToString(Dx.IC) + ":" + field)); }
 	IEnumerable<int> PostedRowIndices
 	{

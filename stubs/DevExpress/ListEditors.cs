@@ -320,6 +320,7 @@ public class ASPxComboBox : ASPxDropDownEditBase
 		else
 		{
 			w.RenderBeginTag(HtmlTextWriterTag.Select);
+			core.Resolve();
 			if (core.Value == null || AllowNull) w.Write("<option value=\"\"" + (core.Value == null ? " selected=\"selected\"" : "") + ">" + Dx.H(NullText) + "</option>");
 			core.RenderOptions(w, false);
 			w.RenderEndTag();

@@ -63,7 +63,7 @@ namespace pgstore
         // Writes <dir><fileName>.backup in pg_dump's custom format.
         public static void Backup(string dir, string fileName, bool compress)
         {
-            string file = Path.Combine(dir, fileName + ".backup");
+            string file = dir + fileName + ".backup";
             Result = Run("pg_dump", "-Fc -f \"" + file + "\"") ? "تم حفظ النسخة الاحتياطية " + Path.GetFileName(file) : Result;
         }
 
