@@ -82,6 +82,12 @@ public class ItemsTests
         }
         Assert.Equal(0L, Db.Scalar($"select count(*) from items where name='آخر {Tag}' or barcode='NEW{Tag}'"));
         Assert.Equal(2L, Db.Scalar($"select count(*) from items where name like 'بلا باركود _ {Tag}' and barcode is null"));
+
+        var empty = site.Get("pages/items.aspx");
+        empty = site.PostBack(empty, empty.UniqueId("ASPxGridView1"), "ADDNEW");
+        empty = Save(site, empty, "ASPxGridView1", new() { ["name"] = " ", ["barcode"] = "EMPTY" + Tag, ["item_type_id"] = "0" });
+        Assert.Contains("أدخل اسم الصنف", empty.Html);
+        Assert.Equal(0L, Db.Scalar($"select count(*) from items where barcode='EMPTY{Tag}'"));
     }
 
     [Fact]

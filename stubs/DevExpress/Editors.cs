@@ -32,8 +32,16 @@ public class ButtonEditClickEventArgs : EventArgs
 }
 public delegate void ButtonEditClickEventHandler(object source, ButtonEditClickEventArgs e);
 
-public class ValidationSettings : PropertiesBag
+public class RequiredFieldValidationPattern : PropertiesBag
 {
+	public bool IsRequired { get; set; }
+	public string ErrorText { get; set; }
+}
+
+public class ValidationSettings : SettingsBase
+{
+	[PersistenceMode(PersistenceMode.InnerProperty)]
+	public RequiredFieldValidationPattern RequiredField { get; } = new RequiredFieldValidationPattern();
 	public string ValidationGroup { get; set; }
 	public string ErrorText { get; set; }
 	public bool CausesValidation { get; set; }

@@ -554,13 +554,25 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 			if (ParseValue != null) { var pe = new ASPxParseValueEventArgs(kv.Key.FieldName, v, keys); ParseValue(this, pe); v = pe.Value; }
 			newValues[kv.Key.FieldName] = v;
 		}
-		var ve = new ASPxDataValidationEventArgs(isNew, vi, keys, oldValues, newValues);
-		RowValidating?.Invoke(this, ve);
+		var ve = Validate(isNew, vi, keys, oldValues, newValues);
 		if (ve.HasErrors) { editErrors = ve.Errors; rowError = ve.RowError; return; }
 		bool stillEditing;
 		if (isNew) stillEditing = !DoInsert(newValues);
 		else stillEditing = !DoUpdate(keys, oldValues, newValues);
 		if (!stillEditing && IsEditing && (isNew ? IsNewRowEditing : EditingKey != null)) { SetVS("new", false); EditingKey = null; NewRowDefaults = null; }
+	}
+	/// <summary>Required-field errors of the columns' editors, then RowValidating.</summary>
+	ASPxDataValidationEventArgs Validate(bool isNew, int vi, OrderedDictionary keys, OrderedDictionary oldValues, OrderedDictionary newValues)
+	{
+		var ve = new ASPxDataValidationEventArgs(isNew, vi, keys, oldValues, newValues);
+		foreach (var c in DataColumns)
+		{
+			var required = c.PropertiesEdit.ValidationSettings.RequiredField;
+			if (required.IsRequired && (isNew || newValues.Contains(c.FieldName)) && string.IsNullOrWhiteSpace(Convert.ToString(newValues[c.FieldName])))
+				ve.Errors[c] = string.IsNullOrEmpty(required.ErrorText) ? c.Caption + " مطلوب" : required.ErrorText;
+		}
+		RowValidating?.Invoke(this, ve);
+		return ve;
 	}
 	static object EditorValue(Control c)
 	{
@@ -702,8 +714,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 				changed = true;
 			}
 			if (!changed) continue;
-			var ve = new ASPxDataValidationEventArgs(false, vi, KeysOf(row), ValuesOf(row), newValues);
-			RowValidating?.Invoke(this, ve);
+			var ve = Validate(false, vi, KeysOf(row), ValuesOf(row), newValues);
 			if (ve.HasErrors) { AddErrors(errors, "B" + vi, ve); continue; }
 			args.UpdateValues.Add(new ASPxDataUpdateValues(KeysOf(row), ValuesOf(row), newValues));
 		}
@@ -717,8 +728,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 				string raw = Dx.Posted(this, BatchName("N" + k + ":" + c.FieldName));
 				nv[c.FieldName] = raw == null ? null : ParseRaw(c, raw);
 			}
-			var ve = new ASPxDataValidationEventArgs(true, -(k + 1), new OrderedDictionary(), new OrderedDictionary(), nv);
-			RowValidating?.Invoke(this, ve);
+			var ve = Validate(true, -(k + 1), new OrderedDictionary(), new OrderedDictionary(), nv);
 			if (ve.HasErrors) { AddErrors(errors, "N" + k, ve); continue; }
 			args.InsertValues.Add(new ASPxDataInsertValues(nv, -(k + 1)));
 		}

@@ -47,7 +47,9 @@
     </Items></dx:GridViewToolbar></Toolbars>
     <Columns>
         <dx:GridViewDataTextColumn FieldName="id" Caption="الرقم" ReadOnly="true" />
-        <dx:GridViewDataTextColumn FieldName="name" Caption="اسم الصنف" />
+        <dx:GridViewDataTextColumn FieldName="name" Caption="اسم الصنف">
+            <PropertiesTextEdit><ValidationSettings><RequiredField IsRequired="true" ErrorText="أدخل اسم الصنف" /></ValidationSettings></PropertiesTextEdit>
+        </dx:GridViewDataTextColumn>
         <dx:GridViewDataComboBoxColumn FieldName="item_type_id" Caption="النوع">
             <PropertiesComboBox DataSourceID="SqlDataSource_type" TextField="name" ValueField="id" ValueType="System.Int32" />
         </dx:GridViewDataComboBoxColumn>
