@@ -14,6 +14,12 @@ mkdir -p "$run" 001_Brinovel/src/UploadFiles
 as_postgres() { if [ "$(id -u)" = 0 ]; then su postgres -c "$1"; else sudo -u postgres sh -c "$1"; fi; }
 pg_ctlcluster 15 main status >/dev/null 2>&1 || as_postgres "pg_ctlcluster 15 main start"
 for i in $(seq 30); do pg_isready -q -h 127.0.0.1 && break; sleep 1; done
+# The receipt printer (setting 9) is a device: CUPS' PDF printer "Receipt" stands in for it (PDFs in ~/PDF).
+as_root() { if [ "$(id -u)" = 0 ]; then sh -c "$1"; else sudo sh -c "$1"; fi; }
+pgrep -x cupsd >/dev/null || as_root /usr/sbin/cupsd
+for i in $(seq 30); do lpstat -r >/dev/null 2>&1 && break; sleep 1; done
+lpstat -p Receipt >/dev/null 2>&1 ||
+    as_root "lpadmin -p Receipt -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_noopt.ppd 2>/dev/null"
 as_postgres "psql -tAc \"select 1 from pg_roles where rolname='brinovel'\"" | grep -q 1 ||
     as_postgres "psql -qc \"create role brinovel login createdb password 'brinovel'\""
 if [ "$BRINOVEL_FRESH" = 1 ]; then as_postgres "dropdb --if-exists --force $db"; fi

@@ -668,7 +668,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		}
 	}
 	int PostedNewCount { get { int n; return int.TryParse(Dx.Posted(this, BatchName("NC")), NumberStyles.Integer, Dx.IC, out n) ? n : 0; } }
-	internal IEnumerable<GridViewDataColumn> EditableColumns { get => Leaves.OfType<GridViewDataColumn>().Where(c => c.FieldName.Length > 0 && !c.ReadOnly && c.DataItemTemplate == null); }
+	internal IEnumerable<GridViewDataColumn> EditableColumns { get => Leaves.OfType<GridViewDataColumn>().Where(c => c.FieldName.Length > 0 && c.DataItemTemplate == null); }
 
 	/// <summary>Applies the posted batch changes: RowValidating per changed row, then BatchUpdate, or the row events.</summary>
 	void CommitBatch()

@@ -1135,7 +1135,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 		{
 			byte[] ret =null;
 			string sql_stat = string.Format(@"select a.id bill_id,a.date_::text||' '|| a.time_ date_time
-,b.name comp_name,b.tax_no tax_no,a.amount-a.d_amount tot_amount,a.tax_amount tax_amount
+,b.name comp_name,b.tax_no tax_no,a.amount tot_amount,a.tax_amount tax_amount
 from bills a,companies b
 where a.comp_id=b.id and a.id={0} and a.tr_type={1} and b.id={2}",bill_id_,tr_type_,comp_id_);
 			insert_log(sql_stat);
