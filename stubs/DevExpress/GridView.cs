@@ -632,6 +632,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	{
 		var e = new ASPxDataDeletingEventArgs(keys, values);
 		RowDeleting?.Invoke(this, e);
+		dataDirty = true;   // shown again as the data now is (code that deletes by itself cancels)
 		if (e.Cancel) return false;
 		int affected = 0; Exception ex = null;
 		var src = EditSource;
@@ -640,7 +641,6 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 			var v = src.GetView("");
 			if (v.CanDelete) v.Delete(keys, values, (n, x) => { affected = n; ex = x; return true; });
 		}
-		dataDirty = true;
 		RowDeleted?.Invoke(this, new ASPxDataDeletedEventArgs(affected, ex, keys, values));
 		return true;
 	}

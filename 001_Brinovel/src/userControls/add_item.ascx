@@ -9,7 +9,7 @@
             <ContentCollection><dx:PopupControlContentControl runat="server">
                 <dx:ASPxPanel ID="ASPxPanel1" runat="server"><PanelCollection><dx:PanelContent runat="server">
                     اسم الصنف <dx:ASPxTextBox ID="acc_name_add" runat="server" />
-                    النوع <dx:ASPxComboBox ID="acc_parent_add" runat="server" DataSourceID="SqlDataSource_type" TextField="name" ValueField="id" ValueType="System.Int32" />
+                    النوع <dx:ASPxComboBox ID="acc_parent_add" runat="server" DataSourceID="SqlDataSource_type" TextField="name" ValueField="id" ValueType="System.Int32" Value="0" />
                     <dx:ASPxButton ID="btn_add" runat="server" Text="إضافة" AutoPostBack="false">
                         <ClientSideEvents Click="function(s,e){ cp_add_item.PerformCallback('1'); }" />
                     </dx:ASPxButton>
