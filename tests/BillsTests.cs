@@ -112,6 +112,27 @@ public class BillsTests
     }
 
     [Fact]
+    public void SalePriceIsRememberedOnlyWhileTheSettingsLetItBeEdited()
+    {
+        var site = SignedIn();
+        int item = NewItem("سعر " + Tag);
+        var page = site.Get("pages/add_bill.aspx?t=1&id=0");
+        Thread.Sleep(1000);
+        Assert.Empty(Errors(AddLine(site, page, item, Carton, "0.5", "72")));
+        Assert.Equal(6m, Db.Scalar($"select sls_u_price from item_price where item_id={item}"));
+
+        string old = Setting(15, "0");
+        try { page = site.Get("pages/add_bill.aspx?t=1&id=0"); }
+        finally { Setting(15, old); }
+        Assert.DoesNotContain("DXBatch_item_price", page.Html);   // the price cannot be typed,
+        Assert.True(page.Fields().ContainsKey(Grid(page) + ":N#:item_price"));   // but the page sets it in the new line
+        Thread.Sleep(1000);
+        Assert.Empty(Errors(AddLine(site, page, item, "حبة", "1", "8")));
+        Assert.Equal(1, TempLines($"item_id={item} and price=8"));
+        Assert.Equal(6m, Db.Scalar($"select sls_u_price from item_price where item_id={item}"));
+    }
+
+    [Fact]
     public void OpenedPurchaseBillShowsItsDataAndDeleteOrPrintEndOnTheLicencePage()
     {
         var site = SignedIn();
