@@ -112,6 +112,31 @@ public class BillsTests
     }
 
     [Fact]
+    public void DiscountIsSpreadOverTheLinesAndThePaidAmountShowsTheChange()
+    {
+        var site = SignedIn();
+        int item = NewItem("خصم " + Tag);
+        var page = site.Get("pages/add_bill.aspx?t=2&id=0");
+        page = AddLine(site, page, item, "حبة", "2", "5");
+        page = AddLine(site, page, item, Carton, "1", "24");
+        var discount = new Dictionary<string, string> { [page.NameOf("$discount")] = "10", [page.NameOf("discount_type")] = "1" };
+        page = site.PostBack(page, Panel(page), "2", discount);
+        Assert.Equal(2, TempLines($"item_id={item} and d_val=5 and discount_id=1"));
+        Assert.Contains("الخصم   =  10", page.Text());
+        Assert.Contains("الصافي  =  24", page.Text());
+
+        discount[page.NameOf("discount_type")] = "0";   // percent of each line
+        page = site.PostBack(page, Panel(page), "2", discount);
+        Assert.Equal(1, TempLines($"item_id={item} and d_val=1"));
+        Assert.Equal(1, TempLines($"item_id={item} and round(d_val, 4)=2.4"));
+
+        page = site.PostBack(page, Panel(page), "12", new Dictionary<string, string> { [page.NameOf("p_amount")] = "40" });
+        Assert.Contains("الباقي : 9", page.Text());   // net 34 - 3 (rounded discount) = 31
+        page = site.PostBack(page, Panel(page), "12", new Dictionary<string, string> { [page.NameOf("p_amount")] = "20" });
+        Assert.Contains("المبلغ المدفوع أقل من قيمة الفاتورة", page.Text());
+    }
+
+    [Fact]
     public void SalePriceIsRememberedOnlyWhileTheSettingsLetItBeEdited()
     {
         var site = SignedIn();
