@@ -645,7 +645,8 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	{
 		var e = new ASPxDataDeletingEventArgs(keys, values);
 		RowDeleting?.Invoke(this, e);
-		if (e.Cancel) { dataDirty = true; return false; }
+		dataDirty = true;   // shown again as the data now is (code that deletes by itself cancels)
+		if (e.Cancel) return false;
 		int affected = 0; Exception ex = null;
 		var src = EditSource;
 		if (src != null)
@@ -653,7 +654,6 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 			var v = src.GetView("");
 			if (v.CanDelete) v.Delete(keys, values, (n, x) => { affected = n; ex = x; return true; });
 		}
-		dataDirty = true;
 		RowDeleted?.Invoke(this, new ASPxDataDeletedEventArgs(affected, ex, keys, values));
 		return true;
 	}
@@ -686,7 +686,7 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		}
 	}
 	int PostedNewCount { get { int n; return int.TryParse(Dx.Posted(this, BatchName("NC")), NumberStyles.Integer, Dx.IC, out n) ? n : 0; } }
-	internal IEnumerable<GridViewDataColumn> EditableColumns { get => Leaves.OfType<GridViewDataColumn>().Where(c => c.FieldName.Length > 0 && !c.ReadOnly && c.DataItemTemplate == null); }
+	internal IEnumerable<GridViewDataColumn> EditableColumns { get => Leaves.OfType<GridViewDataColumn>().Where(c => c.FieldName.Length > 0 && c.DataItemTemplate == null); }
 
 	/// <summary>Applies the posted batch changes: RowValidating per changed row, then BatchUpdate, or the row events.</summary>
 	void CommitBatch()
