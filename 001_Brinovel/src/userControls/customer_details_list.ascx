@@ -1,0 +1,54 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeFile="customer_details_list.ascx.cs" Inherits="userControls_customer_details_list" %>
+<dx:ASPxCallbackPanel ID="ASPxCallbackPanel1" runat="server" ClientInstanceName="cbp" OnCallback="ASPxCallbackPanel1_Callback"><PanelCollection><dx:PanelContent runat="server">
+الحساب <dx:ASPxComboBox ID="cus_name" runat="server" DataSourceID="SqlDataSource2" TextField="name" ValueField="id" DropDownStyle="DropDown" OnInit="cus_name_Load" />
+من <dx:ASPxDateEdit ID="f_date" runat="server" OnInit="f_date__Load" /> إلى <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" />
+<dx:ASPxButton ID="btn_show" runat="server" Text="عرض" AutoPostBack="false"><ClientSideEvents Click="function(){ cbp.PerformCallback('100'); }" /></dx:ASPxButton>
+<dx:ASPxButton ID="btn_print" runat="server" Text="طباعة" AutoPostBack="false"><ClientSideEvents Click="function(){ cbp.PerformCallback('200'); }" /></dx:ASPxButton>
+<dx:ASPxGridView ID="ASPxGridView1" runat="server" DataSourceID="SqlDataSource1" KeyFieldName="_id;b_id" OnToolbarItemClick="ASPxGridView1_ToolbarItemClick"
+    OnCustomCallback="ASPxGridView1_CustomCallback" OnCustomSummaryCalculate="ASPxGridView1_CustomSummaryCalculate"
+    OnSummaryDisplayText="ASPxGridView1_SummaryDisplayText" OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText">
+    <Toolbars><dx:GridViewToolbar Name="toolbar"><Items>
+        <dx:GridViewToolbarItem Name="Refresh" Text="تحديث" /><dx:GridViewToolbarItem Name="Edit" Text="فتح المستند" /><dx:GridViewToolbarItem Name="Import" Text="استيراد" />
+        <dx:GridViewToolbarItem Text="تصدير"><Items>
+            <dx:GridViewToolbarItem Name="ExportToPDF" Text="PDF" /><dx:GridViewToolbarItem Name="ExportToXLS" Text="XLS" /><dx:GridViewToolbarItem Name="ExportToXLSX" Text="XLSX" />
+        </Items></dx:GridViewToolbarItem>
+    </Items></dx:GridViewToolbar></Toolbars>
+    <Columns>
+        <dx:GridViewBandColumn Name="title" Caption="كشف حساب"><Columns>
+            <dx:GridViewDataDateColumn FieldName="date_" Caption="التاريخ"><PropertiesDateEdit DisplayFormatString="dd/MM/yyyy" /></dx:GridViewDataDateColumn>
+            <dx:GridViewDataTextColumn FieldName="doc" Caption="المستند" /><dx:GridViewDataTextColumn FieldName="other_account" Caption="الحساب المقابل" />
+            <dx:GridViewDataTextColumn FieldName="org_remarks" Caption="البيان" /><dx:GridViewDataTextColumn FieldName="cr" Caption="مدين" />
+            <dx:GridViewDataTextColumn FieldName="db" Caption="دائن" /><dx:GridViewDataTextColumn FieldName="bal" Caption="الرصيد" />
+            <dx:GridViewDataTextColumn FieldName="curr_name" Caption="العملة" />
+        </Columns></dx:GridViewBandColumn>
+    </Columns>
+    <GroupSummary><dx:ASPxSummaryItem FieldName="bal" SummaryType="Custom" /></GroupSummary>
+    <SettingsPager Mode="ShowAllRecords" />
+    <SettingsBehavior AllowFocusedRow="true" />
+    <ClientSideEvents RowDblClick="function(s,e){ s.SetFocusedRowIndex(e.visibleIndex); s.PerformCallback('1'); }" />
+</dx:ASPxGridView>
+<%: GenerateFooter() %>
+</dx:PanelContent></PanelCollection><ClientSideEvents EndCallback="function(s,e){ if (s.cp_redirect) window.open(s.cp_redirect_url); }" /></dx:ASPxCallbackPanel>
+<dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" />
+<asp:SqlDataSource ID="SqlDataSource2" runat="server" ProviderName="<%$ ConnectionStrings:ConnectionString.ProviderName %>" ConnectionString="<%$ ConnectionStrings:ConnectionString %>"
+    SelectCommand="select id, name from customers where comp_id = ? order by name">
+    <SelectParameters><asp:SessionParameter Name="comp_id" SessionField="comp_id" /></SelectParameters>
+</asp:SqlDataSource>
+<asp:SqlDataSource ID="SqlDataSource1" runat="server" ProviderName="<%$ ConnectionStrings:ConnectionString.ProviderName %>" ConnectionString="<%$ ConnectionStrings:ConnectionString %>"
+    SelectCommand="with q as (select ?::int b, ?::int c, coalesce(nullif(?,'%'), '-infinity')::date f, coalesce(nullif(?,'%'), 'infinity')::date t)
+        select y.* from (
+        select a.id _id, b.id b_id, b.name, a.date_, a.bill_id, coalesce(a.tr_type, 0) bill_tr_type, a.p_id org_p_id, a.remarks org_remarks, d.name curr_name,
+            tt.name || coalesce(' #' || a.p_ref_no, '') doc, coalesce(o.name, '-') other_account, fu.name fund_name,
+            case when a.t_cus_id = b.id then 0 when a.in = 1 then a.out else 0 end cr,
+            case when a.t_cus_id = b.id or a.in = -1 then a.out else 0 end db,
+            sum(case when a.t_cus_id = b.id then -a.out else a.in * a.out end) over (partition by a.curr_id order by a.date_, a.id rows unbounded preceding) bal
+        from transactions_v a join customers b on b.comp_id = a.comp_id and (b.id = a.cus_id or b.id = a.t_cus_id) cross join q
+        join currency d on d.id = a.curr_id left join tran_type tt on tt.id = coalesce(a.tr_type, a.bill_id)
+        left join customers o on o.comp_id = a.comp_id and o.id = case when a.t_cus_id = b.id then a.cus_id when a.t_cus_id is not null then a.t_cus_id when a.bill_id = -3 and a.cash_id &lt;&gt; b.id then a.cash_id end
+        left join customers fu on fu.comp_id = a.comp_id and fu.id = a.fund_id
+        where b.id = q.b and b.comp_id = q.c) y, q where y.date_ between q.f and q.t order by y.curr_name, y.date_, y._id">
+    <SelectParameters>
+        <asp:SessionParameter Name="cus_id" SessionField="cus_details_id" /><asp:SessionParameter Name="comp_id" SessionField="comp_id" />
+        <asp:Parameter Name="f_date" DefaultValue="%" /><asp:Parameter Name="t_date" DefaultValue="%" />
+    </SelectParameters>
+</asp:SqlDataSource>
