@@ -28,7 +28,7 @@
     <ClientSideEvents RowDblClick="function(s,e){ s.SetFocusedRowIndex(e.visibleIndex); s.PerformCallback('1'); }" />
 </dx:ASPxGridView>
 <%: GenerateFooter() %>
-</dx:PanelContent></PanelCollection><ClientSideEvents EndCallback="function(s,e){ if (s.cp_redirect) window.open(s.cp_redirect_url); }" /></dx:ASPxCallbackPanel>
+</dx:PanelContent></PanelCollection><ClientSideEvents EndCallback="function(s,e){ if (s.cp_redirect) location = s.cp_redirect_url; }" /></dx:ASPxCallbackPanel>
 <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" />
 <asp:SqlDataSource ID="SqlDataSource2" runat="server" ProviderName="<%$ ConnectionStrings:ConnectionString.ProviderName %>" ConnectionString="<%$ ConnectionStrings:ConnectionString %>"
     SelectCommand="select id, name from customers where comp_id = ? order by name">
