@@ -57,7 +57,7 @@ public partial class userControls_daily_list : mohaseb.ControlBase
                 Response.Redirect("add_daily.aspx");
                 break;
             case "Print":
-                Session["daily_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "p_id" }).ToString();
+                Session["daily_p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "p_id" }).ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_daily.aspx";
                 break;
