@@ -10,9 +10,9 @@
     }
 </script>
 <asp:SqlDataSource ID="SqlDataSource_gv" runat="server" ProviderName="<%$ ConnectionStrings:ConnectionString.ProviderName %>" ConnectionString="<%$ ConnectionStrings:ConnectionString %>"
-    SelectCommand="select a.id, a.date_, a.remarks, a.curr_id, d.name curr_name, f.name fund_name,
+    SelectCommand="select a.id, a.date_, a.remarks, a.curr_id, f.name fund_name,
         case when a.cus_id=a.fund_id then 0 else a.out end cr_amount, case when a.cus_id=a.fund_id then a.out else 0 end db_amount
-        from transactions_v a left join currency d on d.id=a.curr_id left join customers f on f.id=a.fund_id and f.comp_id=a.comp_id
+        from transactions_v a left join customers f on f.id=a.fund_id and f.comp_id=a.comp_id
         where a.bill_id=-1 and a.comp_id=? and (case when a.cus_id=a.fund_id then a.t_cus_id else a.cus_id end)=? order by a.date_, a.id">
     <SelectParameters><asp:Parameter Name="comp_id" DefaultValue="0" /><asp:Parameter Name="b_id" DefaultValue="0" /></SelectParameters>
 </asp:SqlDataSource>
@@ -87,7 +87,7 @@
         <dx:GridViewDataDateColumn FieldName="date_" Caption="التاريخ" />
         <dx:GridViewDataTextColumn FieldName="cr_amount" Caption="مدين" />
         <dx:GridViewDataTextColumn FieldName="db_amount" Caption="دائن" />
-        <dx:GridViewDataTextColumn FieldName="curr_name" Caption="العملة" />
+        <dx:GridViewDataComboBoxColumn FieldName="curr_id" Caption="العملة"><PropertiesComboBox DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" /></dx:GridViewDataComboBoxColumn>
         <dx:GridViewDataTextColumn FieldName="fund_name" Caption="الحساب المقابل" />
         <dx:GridViewDataTextColumn FieldName="remarks" Caption="البيان" />
     </Columns>
