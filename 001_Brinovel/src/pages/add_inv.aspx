@@ -8,6 +8,7 @@
 
 
 <asp:Content ID="Content1" runat="server" ContentPlaceHolderID="ContentPlaceHolder1">
+    <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePageMethods="true" />
      <uc1:inv_edit runat="server" ID="uc_test"  />
  
 </asp:Content>

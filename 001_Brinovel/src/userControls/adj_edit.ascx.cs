@@ -469,7 +469,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 adj_id,bill_type,bill_no2,remarks,curr_id,br_id,bill_no,comp_id,user_id) 
 values({21},{12},date('{4}'),{1}
 ,'2',{6},0,'{3}','{2}',{17},{18},
-{20},{9},{10})"
+{20},{10},{9})"
                                   , x);
                 
  string str5 = "";

@@ -554,7 +554,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             else if (e.Parameter.ToString().Equals("5"))
             {
                 Session["inv_tr_id"] = tr_id.Text;
-                Session["tr_type"] = 3;
+                Session["tr_type"] = 7;
                 ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
                 ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_inv.aspx";
                 return;
