@@ -12,7 +12,7 @@ public class ReportsTests : IDisposable
     readonly List<string> names = new();
     int branch2;
 
-    static Site Login() { Db.WaitForSchema(); var site = new Site(); site.Login(); return site; }
+    static Site Login() { Db.WaitForSchema(); Db.WaitIdle(); var site = new Site(); site.Login(); return site; }
 
     static int Id(string sql) => Convert.ToInt32(Db.Scalar(sql));
 

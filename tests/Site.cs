@@ -167,6 +167,18 @@ public static class Db
         return command.ExecuteNonQuery();
     }
 
+    // Waits until no query of the app runs for a while: pages start background work (stock and cost
+    // rebuilds) that would otherwise change the data a following report reads.
+    public static void WaitIdle()
+    {
+        int quiet = 0;
+        for (int i = 0; i < 600 && quiet < 15; i++)
+        {
+            quiet = Scalar("select count(*) from pg_stat_activity where datname=current_database() and state='active' and pid<>pg_backend_pid()") is 0L ? quiet + 1 : 0;
+            Thread.Sleep(100);
+        }
+    }
+
     // Waits until the app has built its schema (the app_ver row is the last statement it runs).
     public static void WaitForSchema()
     {
