@@ -19,6 +19,7 @@ public class TransactionsTests
     {
         string ids = $"select id from customers where comp_id=1 and name in ('{string.Join("','", names)}')";
         Db.Exec($"delete from tr_p_temps where cus_id in ({ids}) or cash_id in ({ids})");
+        Db.Exec($"delete from transactions where (bill_id, p_id) in (select bill_id, p_id from transactions where cus_id in ({ids}) or t_cus_id in ({ids}))");
         Db.Exec($"delete from transactions where cus_id in ({ids}) or t_cus_id in ({ids}) or cash_id in ({ids})");
         Db.Exec($"delete from customers where comp_id=1 and name in ('{string.Join("','", names)}')");
     }
