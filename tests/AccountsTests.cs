@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using System.Reflection;
 using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
@@ -176,21 +175,6 @@ public class AccountsTests
     static readonly string[] SampleNames = { "عميل نموذجي", "مورد نموذجي", "مصروف نموذجي" };
     static string SampleWhere => "name in ('" + string.Join("','", SampleNames) + "')";
 
-    // Posts the page with a file in the upload control, as the browser's Upload() does.
-    static Page Upload(Site site, Page page, byte[] file)
-    {
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        string upload = page.UniqueId("ASPxUploadControl2");
-        var form = new MultipartFormDataContent();
-        var fields = page.Fields();
-        fields["__EVENTTARGET"] = upload;
-        fields["__EVENTARGUMENT"] = "UPLOAD";
-        foreach (var f in fields) form.Add(new StringContent(f.Value), f.Key);
-        form.Add(new ByteArrayContent(file), upload, "accounts.xlsx");
-        var response = client.Send(new HttpRequestMessage(HttpMethod.Post, page.FormAction) { Content = form });
-        return new Page(response.RequestMessage.RequestUri, (int)response.StatusCode, response.Content.ReadAsStringAsync().Result,
-            response.Content.Headers.ContentType?.MediaType, response.Content.ReadAsByteArrayAsync().Result);
-    }
 
     [Fact]
     public void ExcelImportLoadsTheSampleAccountsWithOpeningBalances()
@@ -206,7 +190,7 @@ public class AccountsTests
             using (var zip = new ZipArchive(new MemoryStream(sample.Body)))
                 Assert.Contains("رصيد دائن", new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd());
 
-            page = Upload(site, page, sample.Body);
+            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", sample.Body);
             page.AssertNoError();
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1");
             Assert.Equal("/pages/add_account_tree.aspx", page.Uri.AbsolutePath);
@@ -216,7 +200,7 @@ public class AccountsTests
             Assert.Equal(-2500m, Db.Scalar("select sum(case when t_cus_id=b_id then -out_ else \"in\"*out_ end) from cus_tr_curr_view where b_name='مورد نموذجي' and comp_id=1"));
 
             page = site.Get("pages/excel_import_account.aspx");
-            page = Upload(site, page, sample.Body);
+            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", sample.Body);
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1");
             Assert.Equal("/pages/excel_import_account.aspx", page.Uri.AbsolutePath);
             Assert.Contains("\"cpFailure\":true", page.Html);

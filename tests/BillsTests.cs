@@ -1,5 +1,4 @@
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -185,14 +184,7 @@ public class BillsTests
         int item = NewItem("باركود " + Tag);
         site.Get("pages/add_bill.aspx?t=1&id=0").AssertNoError();
         Thread.Sleep(1000);
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        JsonElement Call(string method, object args)
-        {
-            var content = new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json");
-            var response = client.PostAsync("pages/add_bill.aspx/" + method, content).Result;
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return JsonDocument.Parse(response.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
-        }
+        JsonElement Call(string method, object args) => site.PageMethod("pages/add_bill.aspx", method, args);
         var found = Call("ProcessRequest_item_id", new { item_name_ = Db.Scalar($"select barcode from items where id={item}").ToString() });
         Assert.Equal(item.ToString(), found[0].GetString());
         Assert.Equal(JsonValueKind.Null, Call("ProcessRequest_item_id", new { item_name_ = "لا يوجد " + Tag }).ValueKind);

@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using System.Reflection;
 using System.Security;
 using System.Text;
 
@@ -255,26 +254,13 @@ public class ItemsTests
         return stream.ToArray();
     }
 
-    // Posts the form with the workbook in the upload control (multipart), as the browser's Upload() does.
-    static Page Upload(Site site, Page page, byte[] file)
-    {
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        var fields = page.Fields();
-        fields["__EVENTTARGET"] = page.UniqueId("ASPxUploadControl2");
-        fields["__EVENTARGUMENT"] = "UPLOAD";
-        var form = new MultipartFormDataContent();
-        foreach (var f in fields) form.Add(new StringContent(f.Value), f.Key);
-        form.Add(new ByteArrayContent(file), page.UniqueId("ASPxUploadControl2"), "items.xlsx");
-        var r = client.PostAsync(page.FormAction, form).Result;
-        return new Page(r.RequestMessage.RequestUri, (int)r.StatusCode, r.Content.ReadAsStringAsync().Result, r.Content.Headers.ContentType?.MediaType, r.Content.ReadAsByteArrayAsync().Result);
-    }
 
     static Page Import(Site site, byte[] workbook)
     {
         var page = site.Get("pages/items.aspx");
         page = site.PostBack(page, page.UniqueId("ASPxGridView1"), "TOOLBAR|Import");
         Assert.EndsWith("/pages/excel_import.aspx", page.Uri.AbsolutePath);
-        page = Upload(site, page, workbook);
+        page = site.Upload(page, "ASPxUploadControl2", "items.xlsx", workbook);
         page.AssertNoError();
         Assert.Contains("\"isValid\":true", page.Html);
         return site.PostBack(page, page.UniqueId("ASPxGridView1"), "CUSTOMCALLBACK|1");

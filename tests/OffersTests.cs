@@ -1,5 +1,4 @@
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -107,15 +106,7 @@ public class OffersTests
         var site = SignedIn();
         int item = NewItem("سعر " + Tag);
         NewOfferPage(site);
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        JsonElement Call(string method, object args)
-        {
-            var content = new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json");
-            var response = client.PostAsync("pages/add_offer.aspx/" + method, content).Result;
-            string body = response.Content.ReadAsStringAsync().Result;
-            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-            return JsonDocument.Parse(body).RootElement.GetProperty("d");
-        }
+        JsonElement Call(string method, object args) => site.PageMethod("pages/add_offer.aspx", method, args);
         var found = Call("ProcessRequest_item_id", new { item_name_ = Db.Scalar($"select barcode from items where id={item}").ToString() });
         Assert.Equal(item.ToString(), found[0].GetString());
         Assert.Equal(JsonValueKind.Null, Call("ProcessRequest_item_id", new { item_name_ = "لا يوجد " + Tag }).ValueKind);

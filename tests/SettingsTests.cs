@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text;
 
 namespace Brinovel.Tests;
@@ -10,20 +9,6 @@ public class SettingsTests
 
     static string Conf() => (string)Db.Scalar("select string_agg(id||'='||value_, ',' order by id) from sys_conf");
 
-    // Posts the page's form as multipart with a file in the upload control's field, as the browser's upload does.
-    static Page Upload(Site site, Page page, string id, string fileName, byte[] data)
-    {
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        var form = page.Fields();
-        form["__EVENTTARGET"] = page.UniqueId(id);
-        form["__EVENTARGUMENT"] = "UPLOAD";
-        var content = new MultipartFormDataContent();
-        foreach (var field in form) content.Add(new StringContent(field.Value), field.Key);
-        content.Add(new ByteArrayContent(data), page.UniqueId(id), fileName);
-        var response = client.Send(new HttpRequestMessage(HttpMethod.Post, page.FormAction) { Content = content });
-        return new Page(response.RequestMessage.RequestUri, (int)response.StatusCode, response.Content.ReadAsStringAsync().Result,
-            response.Content.Headers.ContentType?.MediaType, response.Content.ReadAsByteArrayAsync().Result);
-    }
 
     [Fact]
     public void SettingsAreShownAndSaved()
@@ -106,7 +91,7 @@ public class SettingsTests
         Db.Exec("insert into roles(name) values('t4 بعد النسخة')");
         try
         {
-            page = Upload(site, site.Get("pages/backup_db.aspx"), "ASPxUploadControl2", "brinovel.backup", backup.Body);
+            page = site.Upload(site.Get("pages/backup_db.aspx"), "ASPxUploadControl2", "brinovel.backup", backup.Body);
             page.AssertNoError();
             Assert.Contains("*تمت استعادة النسخة الاحتياطية", page.Text());
             Assert.Equal(0L, Db.Scalar("select count(*) from roles where name='t4 بعد النسخة'"));
@@ -127,7 +112,7 @@ public class SettingsTests
         {
             var site = new Site();
             site.Login();
-            var page = Upload(site, site.Get("pages/backup_db.aspx"), "ASPxUploadControl2", "notes.txt", Encoding.UTF8.GetBytes("not a backup\n"));
+            var page = site.Upload(site.Get("pages/backup_db.aspx"), "ASPxUploadControl2", "notes.txt", Encoding.UTF8.GetBytes("not a backup\n"));
             page.AssertNoError();
             Assert.Contains("syntax error", page.Text());
             Assert.DoesNotContain("تمت استعادة", page.Text());

@@ -43,6 +43,28 @@ public class Site
         return Send(request);
     }
 
+    // Posts the page's form as multipart with a file in the upload control's field, as the browser's Upload() does.
+    public Page Upload(Page page, string id, string fileName, byte[] data)
+    {
+        var form = page.Fields();
+        form["__EVENTTARGET"] = page.UniqueId(id);
+        form["__EVENTARGUMENT"] = "UPLOAD";
+        var content = new MultipartFormDataContent();
+        foreach (var field in form) content.Add(new StringContent(field.Value), field.Key);
+        content.Add(new ByteArrayContent(data), page.UniqueId(id), fileName);
+        return Send(new HttpRequestMessage(HttpMethod.Post, page.FormAction) { Content = content });
+    }
+
+    // Calls a page method (PageMethods.X in the page script): a JSON post to page.aspx/X; returns its result "d".
+    public System.Text.Json.JsonElement PageMethod(string page, string method, object args)
+    {
+        var content = new StringContent(System.Text.Json.JsonSerializer.Serialize(args), System.Text.Encoding.UTF8, "application/json");
+        var response = client.Send(new HttpRequestMessage(HttpMethod.Post, page + "/" + method) { Content = content });
+        string body = response.Content.ReadAsStringAsync().Result;
+        Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+        return System.Text.Json.JsonDocument.Parse(body).RootElement.GetProperty("d");
+    }
+
     public Page Login(string user = "admin", string password = "admin")
     {
         var page = Get("Account/Login.aspx");

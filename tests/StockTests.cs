@@ -1,5 +1,4 @@
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -269,14 +268,7 @@ public class StockTests
     {
         var site = SignedIn();
         int item = NewItem("وحدات");
-        var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-        JsonElement Call(string page, string method, object args)
-        {
-            var content = new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json");
-            var response = client.PostAsync($"pages/{page}.aspx/{method}", content).Result;
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return JsonDocument.Parse(response.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
-        }
+        JsonElement Call(string page, string method, object args) => site.PageMethod($"pages/{page}.aspx", method, args);
         object Qty(string unit) => new { item_id_ = item.ToString(), unit_name_ = unit, curr_name_ = "0", tr_type_ = "", is_back_ = false, branch_id_ = "1" };
         foreach (string page in new[] { "add_move", "add_adj", "add_inv" })
         {
