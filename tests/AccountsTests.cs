@@ -24,6 +24,21 @@ public class AccountsTests
     static Dictionary<string, string> Editors(Page page, params (string field, string value)[] values) =>
         values.ToDictionary(v => Grid(page) + "$DXEdit_" + v.field, v => v.value);
 
+    // The value of the option that the edit row's list offers under `text`.
+    static string Option(Page page, string field, string text)
+    {
+        var option = page.Document.QuerySelectorAll($"select[name='{Grid(page)}$DXEdit_{field}'] option").FirstOrDefault(o => o.TextContent == text);
+        Assert.True(option != null, $"no {text} in the list of {field}");
+        return option.GetAttribute("value");
+    }
+
+    // Presses the edit row's Update, which the grid offers beside Cancel.
+    static Page Update(Site site, Page page, params (string field, string value)[] values)
+    {
+        Assert.NotNull(page.Document.QuerySelector("[id$=ASPxGridView1] a[data-cmd=UPDATEEDIT] + a[data-cmd=CANCELEDIT]"));
+        return site.PostBack(page, Grid(page), "UPDATEEDIT", Editors(page, values));
+    }
+
     static void DeleteAccounts(string where)
     {
         Db.Exec($"delete from transactions where cus_id in (select id from customers where {where}) or t_cus_id in (select id from customers where {where})");
@@ -43,13 +58,13 @@ public class AccountsTests
 
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|البنوك");
             page = site.PostBack(page, Grid(page), "ADDNEW");
-            page = site.PostBack(page, Grid(page), "UPDATEEDIT", Editors(page, ("acc_name", name)));
+            page = Update(site, page, ("acc_name", name));
             page.AssertNoError();
             Assert.Equal(122, Db.Scalar($"select acc_p_id from customers where name='{name}'"));
             Assert.Equal(Db.Scalar("select max(acc_no) from customers where acc_p_id=122").ToString(), Row(page, name).cells[1]);
 
             page = site.PostBack(page, Grid(page), "STARTEDIT|" + Row(page, name).vi);
-            page = site.PostBack(page, Grid(page), "UPDATEEDIT", Editors(page, ("acc_name", renamed)));
+            page = Update(site, page, ("acc_name", renamed));
             Assert.Equal(1L, Db.Scalar($"select count(*) from customers where name='{renamed}' and acc_p_id=122"));
             Assert.Contains("\"cpParentValue\":122", page.Html);
 
@@ -70,13 +85,13 @@ public class AccountsTests
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|البنوك");
             var expected = Db.Scalar("select ('122'||count(*)+1)::int from account_tree where parent_id=122");
             page = site.PostBack(page, Grid(page), "ADDNEW");
-            page = site.PostBack(page, Grid(page), "UPDATEEDIT", Editors(page, ("acc_name", name), ("acc_type", "0")));
+            page = Update(site, page, ("acc_name", name), ("acc_type", Option(page, "acc_type", "رئيسي")));
             Assert.Equal(expected, Db.Scalar($"select id from account_tree where name='{name}' and parent_id=122"));
             Row(page, name);
 
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|الأصول المتداولة");
             page = site.PostBack(page, Grid(page), "STARTEDIT|" + Row(page, "العملاء").vi);
-            page = site.PostBack(page, Grid(page), "UPDATEEDIT", Editors(page, ("acc_name", name + "x")));
+            page = Update(site, page, ("acc_name", name + "x"));
             Assert.Equal("العملاء", Db.Scalar("select name from account_tree where id=123"));
         }
         finally { Db.Exec($"delete from account_tree where name like '{name}%'"); }
@@ -92,13 +107,13 @@ public class AccountsTests
             var page = site.Get("pages/add_account_tree.aspx");
             page.AssertNoError();
             page = site.PostBack(page, Grid(page), "ADDNEW");
-            var typed = Editors(page, ("acc_name", name), ("parent_id", "122"), ("acc_type", "1"));
+            var typed = Editors(page, ("acc_name", name), ("parent_id", "122"), ("acc_type", Option(page, "acc_type", "فرعي")));
             var expected = Db.Scalar("select get_acc_no(122, 1)").ToString();
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|122|1", typed);
             Assert.Equal(expected, page.Value(Grid(page) + "$DXEdit_acc_no"));
             Assert.Equal(name, page.Value(Grid(page) + "$DXEdit_acc_name"));
 
-            page = site.PostBack(page, Grid(page), "UPDATEEDIT");
+            page = Update(site, page);
             page.AssertNoError();
             Assert.Equal(long.Parse(expected), Db.Scalar($"select acc_no from customers where name='{name}' and acc_p_id=122"));
 

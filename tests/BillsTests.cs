@@ -61,7 +61,7 @@ public class BillsTests
     static List<string> Errors(Page page) => Regex.Matches(page.Html, "title=\"([^\"]*)\" style=\"outline:1px solid red\"")
         .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList();
 
-    static string Cell(Page page, int vi, string field) => page.Value(Grid(page) + ":B" + vi + ":" + field);
+    static string Cell(Page page, int vi, string field) => page.Cell(Grid(page) + ":B" + vi + ":" + field);
 
     static string Field(Page page, string id) => page.Value(page.NameOf(id));
 
@@ -234,7 +234,10 @@ public class BillsTests
         Assert.Equal("مرتجع للفاتورة# " + number, Field(page, "remarks"));
         Assert.Equal($"{{\"cbVal\":\"{bill}\"}}", Field(page, "hf_b_tr_id"));
         Assert.Equal($"{{\"cbVal\":\"1\"}}", Field(page, "hf_opt"));   // a new document
-        Assert.Contains("إرجاع", page.Html);                            // the selection column
+        Assert.Contains("إرجاع", page.Html);                            // the selection column, with its editor,
+        Assert.Contains("DXBatch_selected", page.Html);
+        var headers = page.Document.QuerySelectorAll("[id$=ASPxGridView1] tr.dxgv-header th").Select(th => th.TextContent).ToList();
+        Assert.StartsWith("الإجمالي=", page.Document.QuerySelectorAll("[id$=ASPxGridView1] tr.dxgv-footer td")[headers.IndexOf("الإجمالي")].TextContent);   // and the footer in step
         Assert.Equal("2", Cell(page, 0, "qty"));
         Thread.Sleep(1000);   // quantities still returnable, read in the background
 
@@ -252,14 +255,35 @@ public class BillsTests
     }
 
     [Fact]
+    public void RefusedLinesStayPendingWithTheirErrors()
+    {
+        var site = SignedIn();
+        int item = NewItem("معلق " + Tag);
+        var page = site.Get("pages/add_bill.aspx?t=1&id=0");
+        string g = Grid(page);
+        // the save button first commits the lines through the panel (callback 10); a line without an item refuses them all
+        page = site.PostBack(page, Panel(page), "10", new Dictionary<string, string>
+        {
+            [g + ":NC"] = "2", [g + ":N0:item_id"] = item.ToString(), [g + ":N0:unit_id"] = "حبة", [g + ":N0:qty"] = "1", [g + ":N0:item_price"] = "5",
+            [g + ":N1:qty"] = "1",
+        });
+        Assert.Contains("*Required", Errors(page));
+        Assert.Equal("2", page.Value(g + ":NC"));
+        Assert.Equal(item.ToString(), page.Value(g + ":N0:item_id"));
+        Assert.Equal(0, TempLines($"item_id={item}"));
+    }
+
+    [Fact]
     public void PopupsAddTheMissingItemAccountRateAndCashAccount()
     {
         var site = SignedIn();
         int item = NewItem("نافذة " + Tag);
         var page = site.Get("pages/add_bill.aspx?t=2&id=0");
-        string name = "صنف جديد " + Tag;
-        page = site.PostBack(page, Panel(page), name);   // an item typed by a name that does not exist
+        string name = "صنف جديد " + Tag, g = Grid(page);
+        // a line whose item is typed by a name that does not exist: the popup opens and the line stays
+        page = site.PostBack(page, Panel(page), name, new Dictionary<string, string> { [g + ":NC"] = "1", [g + ":N0:item_id"] = name });
         Assert.True(PopupShown(page, "add_item$ASPxPopupControl2"));
+        Assert.Equal(name, page.Value(g + ":N0:item_id"));
         Assert.Equal(name, Field(page, "add_item$acc_name_add"));
         page = site.PostBack(page, page.UniqueId("add_item_ASPxCallbackPanel2"), "1", new Dictionary<string, string> { [page.NameOf("add_item$acc_parent_add")] = "0" });
         Assert.Equal(1L, Db.Scalar($"select count(*) from items where name='{name}' and comp_id=1 and item_type_id=0"));

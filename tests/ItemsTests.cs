@@ -33,8 +33,10 @@ public class ItemsTests
         return site.PostBack(page, page.UniqueId(grid), "STARTEDIT|" + vi);
     }
 
+    // Presses Update of the grid's edit row (offered beside Cancel) with the editors' values.
     static Page Save(Site site, Page page, string grid, Dictionary<string, string> values, params string[] unchecked_)
     {
+        Assert.NotNull(page.Document.QuerySelector($"[id$={grid}] a[data-cmd=UPDATEEDIT] + a[data-cmd=CANCELEDIT]"));
         var form = page.Fields();
         foreach (var v in values) form[Edit(page, grid, v.Key)] = v.Value;
         foreach (var f in unchecked_) form.Remove(Edit(page, grid, f));

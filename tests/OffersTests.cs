@@ -136,8 +136,8 @@ public class OffersTests
         Assert.Equal(offer.ToString(), Field(page, "tr_id"));
         Assert.Equal("عميل " + Tag, Field(page, "cus_name"));
         Assert.Equal(Tag, Field(page, "remarks"));
-        Assert.Equal(item.ToString(), page.Value(Grid(page) + ":B0:item_id"));
-        Assert.Equal("15.0000", page.Value(Grid(page) + ":B0:item_total"));
+        Assert.Equal(item.ToString(), page.Cell(Grid(page) + ":B0:item_id"));
+        Assert.Equal("15.0000", page.Cell(Grid(page) + ":B0:item_total"));
         Assert.Equal(1, TempLines($"item_id={item} and qty=3 and price=5"));
 
         var deleted = site.PostBack(page, Panel(page), "-1");

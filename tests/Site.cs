@@ -125,6 +125,10 @@ public class Page
 
     public string Value(string name) => Fields().TryGetValue(name, out var v) ? v : null;
 
+    // A batch grid cell's raw value: the input of an unchanged cell is named only once the client changes it.
+    public string Cell(string name) => Document.QuerySelectorAll("input")
+        .FirstOrDefault(e => (e.GetAttribute("name") ?? e.GetAttribute("data-name")) == name)?.GetAttribute("value");
+
     public Dictionary<string, string> Fields()
     {
         var fields = new Dictionary<string, string>();

@@ -49,7 +49,7 @@ public class StockTests
     static string Grid(Page page) => page.UniqueId("ASPxGridView1");
     static string Panel(Page page) => page.UniqueId("ASPxCallbackPanel1");
     static string Field(Page page, string id) => page.Value(page.NameOf(id));
-    static string Cell(Page page, int vi, string field) => page.Value(Grid(page) + ":B" + vi + ":" + field);
+    static string Cell(Page page, int vi, string field) => page.Cell(Grid(page) + ":B" + vi + ":" + field);
     static long TempLines(string where) => (long)Db.Scalar($"select count(*) from items_temp where {where}");
     static List<string> Options(Page page, string id) =>
         page.Document.QuerySelectorAll($"select[name$='{id}'] option").Select(o => o.GetAttribute("value")).ToList();

@@ -22,7 +22,7 @@ public class UsersTests
         page.Fields().Single(f => f.Key.StartsWith(Roles) && f.Key.EndsWith(":K0") && f.Value == firstPrivId.ToString()).Key[..^3];
 
     static string[] Privileges(Page page, string grid) =>
-        Enumerable.Range(0, 4).Select(i => page.Value($"{grid}:B{i}:enable_")).ToArray();
+        Enumerable.Range(0, 4).Select(i => page.Cell($"{grid}:B{i}:enable_")).ToArray();
 
     static bool MenuItemVisible(Page page, string url) =>
         page.Document.QuerySelectorAll("li.dxnb-item").Single(li => (li.QuerySelector("a")?.GetAttribute("href") ?? "").EndsWith(url)).GetAttribute("style") == null;

@@ -173,7 +173,7 @@ public class GridViewColumn : CollectionItem, INamedItem
 	public GridViewColumn() { columns = new GridViewColumnCollection(); columns.OnAdd = c => { c.ParentColumn = this; c.Grid = Grid; }; }
 	public string Name { get => Get("Name", ""); set => Set("Name", value); }
 	public string Caption { get => Get("Caption", ""); set => Set("Caption", value); }
-	public bool Visible { get => Get("Visible", true); set => Set("Visible", value); }
+	public bool Visible { get => Get("Visible", true); set { if (value == Visible) return; Set("Visible", value); if (grid != null) grid.ColumnsChanged(); } }
 	public int VisibleIndex { get => Get("VisibleIndex", -1); set => Set("VisibleIndex", value); }
 	public Unit Width { get => Get("Width", Unit.Empty); set => Set("Width", value); }
 	public string ToolTip { get; set; }
@@ -372,7 +372,7 @@ public class GridViewFormatConditionCollection : ItemList<GridFormatConditionBas
 
 public class ASPxGridViewEditingSettings : PropertiesBag
 {
-	public GridViewEditingMode Mode { get; set; }
+	public GridViewEditingMode Mode { get; set; } = GridViewEditingMode.EditFormAndDisplayRow;
 	public GridViewNewItemRowPosition NewItemRowPosition { get; set; }
 	public int EditFormColumnCount { get; set; }
 }

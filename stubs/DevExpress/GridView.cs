@@ -665,12 +665,14 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 
 	// ----- batch editing -----
 	string BatchName(string part) { return UniqueID + ":" + part; }
-	internal bool HasPendingBatch { get => IsBatch && !batchCommitted && Dx.Posted(this, BatchName("NC")) != null && !InTargetCallbackPanel; }
-	/// <summary>A callback of an enclosing callback panel re-renders its content: the client's pending batch edits are dropped.</summary>
+	internal bool HasPendingBatch { get => IsBatch && !batchCommitted && Dx.Posted(this, BatchName("NC")) != null && (!InTargetCallbackPanel || SameRows); }
+	/// <summary>A callback of an enclosing callback panel re-renders its content: the client's pending batch edits stay
+	/// while the grid shows the rows they were made on (e.g. after a refused commit), else they are dropped.</summary>
 	bool InTargetCallbackPanel
 	{
 		get { string t = Dx.Posted(this, "__EVENTTARGET"); for (Control c = Parent; c != null; c = c.Parent) if (c is ASPxCallbackPanel && c.UniqueID == t) return true; return false; }
 	}
+	bool SameRows { get => PostedRowIndices.All(vi => Dx.Posted(this, BatchName("K" + vi)) == KeyString(GetRowKey(vi))); }
 	string PostedCell(int vi, string field) { return Dx.Posted(this, BatchName("B" + vi.ToString(Dx.IC) + ":" + field)); }
 	IEnumerable<int> PostedRowIndices
 	{
@@ -831,6 +833,8 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 		foreach (var c in ColumnList) c.SetGrid(this);
 	}
 	protected override void OnLoad(EventArgs e) { base.OnLoad(e); loaded = true; }
+	/// <summary>A column was shown or hidden: editors, templates and footers are built again for the new columns.</summary>
+	internal void ColumnsChanged() { if (!building) childrenDirty = true; }
 	void RecreateChildren()
 	{
 		ChildControlsCreated = false;
@@ -1010,18 +1014,21 @@ public abstract class ASPxGridBase : ASPxWebControl, INamingContainer, IPostBack
 	internal string EditError(GridViewColumn c) { string e; return editErrors != null && editErrors.TryGetValue(c, out e) ? e : null; }
 	internal string RowError { get { return rowError ?? (editErrors != null && editErrors.Count > 0 ? string.Join("; ", editErrors.Values) : null); } }
 
-	/// <summary>A batch cell: display text plus a hidden input with the raw value (pending posted values survive postbacks).</summary>
+	/// <summary>A batch cell: display text plus a hidden input with the raw value (pending posted values survive postbacks).
+	/// A cell of a data row posts its value only once changed (the client then names its input).</summary>
 	internal void RenderBatchCell(HtmlTextWriter w, GridViewDataColumn c, string prefix, int vi, DataRow row, object defaultValue, string tag)
 	{
 		string name = BatchName(prefix + ":" + c.FieldName);
 		string raw = row != null ? RawValue(c, row.Table.Columns.Contains(c.FieldName) ? row[c.FieldName] : null) : RawValue(c, defaultValue);
 		string text;
 		string posted = HasPendingBatch ? Dx.Posted(this, name) : null;
-		if (posted != null && posted != raw) { raw = posted; text = c.PropertiesEdit.DisplayText(ParseRaw(c, posted)); }
+		bool changed = posted != null && posted != raw;
+		if (changed) { raw = posted; text = c.PropertiesEdit.DisplayText(ParseRaw(c, posted)); }
 		else text = row != null ? DisplayText(c, vi, row) : c.PropertiesEdit.DisplayText(defaultValue);
 		string err = CellError(prefix + ":" + c.FieldName);
-		w.Write("<" + tag + " class=\"dxgv-bc" + (posted != null && posted != RawValue(c, row == null ? defaultValue : row[c.FieldName]) ? " dxgv-changed" : "") + "\" data-f=\"" + Dx.Attr(c.FieldName) + "\"" +
-			(err != null ? " title=\"" + Dx.Attr(err) + "\" style=\"outline:1px solid red\"" : "") + "><span class=\"dxgv-bt\">" + Dx.H(text) + "</span><input type=\"hidden\" name=\"" + Dx.Attr(name) + "\" value=\"" + Dx.Attr(raw) + "\" /></" + tag + ">");
+		w.Write("<" + tag + " class=\"dxgv-bc" + (changed ? " dxgv-changed" : "") + "\" data-f=\"" + Dx.Attr(c.FieldName) + "\"" +
+			(err != null ? " title=\"" + Dx.Attr(err) + "\" style=\"outline:1px solid red\"" : "") + "><span class=\"dxgv-bt\">" + Dx.H(text) + "</span>" +
+			(err != null ? "<span class=\"dxgv-celler\" style=\"color:red;font-size:smaller\">" + Dx.H(err) + "</span>" : "") + "<input type=\"hidden\" " + (row == null || changed ? "name" : "data-name") + "=\"" + Dx.Attr(name) + "\" value=\"" + Dx.Attr(raw) + "\" /></" + tag + ">");
 	}
 	internal string BatchPrefixName(string part) { return BatchName(part); }
 	internal IEnumerable<int> PendingNewRows

@@ -94,6 +94,7 @@ internal sealed class ListCore
 
 	internal void Bind()
 	{
+		if (DataSource == null && string.IsNullOrEmpty(DataSourceID)) return; // fixed items stay
 		var table = Dx.ToTable(Dx.Select(owner, DataSource, DataSourceID));
 		Items.Clear();
 		BoundThisRequest = true;

@@ -256,6 +256,11 @@ var dx = (function () {
 			});
 			t.addEventListener('dblclick', ev => { var tr = ev.target.closest('tr[data-vi]'); if (tr) fire(this, 'RowDblClick', { visibleIndex: +tr.dataset.vi, htmlEvent: ev }); });
 			document.addEventListener('mousedown', ev => { if (this.editing && !this.editing.td.contains(ev.target)) this.endEdit(); });
+			/* Enter in the edit row or form updates, Esc cancels */
+			t.addEventListener('keydown', ev => {
+				if (ev.defaultPrevented || ev.target.tagName === 'TEXTAREA' || ev.target.closest('.dxgv') !== this.el() || !ev.target.closest('.dxgv-editrow,.dxgv-editform')) return;
+				if (ev.key === 'Enter') { ev.preventDefault(); this.UpdateEdit(); } else if (ev.key === 'Escape') this.CancelEdit();
+			});
 		}
 		cmd(a) { this.endEdit(); fire(this, 'BeginCallback', { command: a.split('|')[0] }); post(this, a); return false; }
 		PerformCallback(arg) { this.cmd('CUSTOMCALLBACK|' + (arg == null ? '' : arg)); }
@@ -308,7 +313,7 @@ var dx = (function () {
 		setCell(vi, f, v, text) {
 			var c = this.cell(vi, f); if (!c) return;
 			var inp = c.querySelector('input'), raw = v == null ? '' : v instanceof Date ? iso(v) : v === true ? '1' : v === false ? '0' : String(v);
-			if (inp.value !== raw) c.classList.add('dxgv-changed');
+			if (inp.value !== raw) { c.classList.add('dxgv-changed'); inp.name = inp.name || inp.dataset.name; c.style.outline = ''; qa(c, '.dxgv-celler').forEach(x => x.remove()); }
 			inp.value = raw; c.querySelector('.dxgv-bt').textContent = text != null ? text : raw;
 		}
 		rowValues(vi) { var d = {}; this.cells(vi).forEach(c => d[c.dataset.f] = { value: this.getCell(vi, c.dataset.f), text: c.querySelector('.dxgv-bt').textContent }); return d; }

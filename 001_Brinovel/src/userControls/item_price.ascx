@@ -56,7 +56,6 @@
     </Columns>
     <SettingsBehavior AllowFocusedRow="true" />
     <SettingsPager PageSize="20" />
-    <SettingsEditing Mode="Inline" />
 </dx:ASPxGridView>
 <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" />
 <dx:ASPxPopupControl ID="popup_units" runat="server" ClientInstanceName="popup_units" HeaderText="وحدات الصنف" Modal="true">

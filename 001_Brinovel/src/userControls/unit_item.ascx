@@ -43,6 +43,5 @@
     </Columns>
     <SettingsBehavior AllowFocusedRow="true" ConfirmDelete="true" />
     <SettingsPager PageSize="20" />
-    <SettingsEditing Mode="Inline" />
 </dx:ASPxGridView>
 <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" FileName="وحدات الأصناف" />
