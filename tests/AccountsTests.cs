@@ -187,6 +187,23 @@ public class AccountsTests
         Assert.Contains("الرصيد", file.Html);
     }
 
+    // The sample workbook with the parent of its first account left empty.
+    static byte[] WithoutParent(byte[] book)
+    {
+        var copy = new MemoryStream();
+        copy.Write(book);
+        using (var zip = new ZipArchive(copy, ZipArchiveMode.Update, true))
+        {
+            var entry = zip.GetEntry("xl/worksheets/sheet1.xml");
+            string xml;
+            using (var reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
+            entry.Delete();
+            using var writer = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open());
+            writer.Write(xml.Replace("<c r=\"B2\"><v>123</v></c>", "<c r=\"B2\" t=\"s\"><v>14</v></c>"));
+        }
+        return copy.ToArray();
+    }
+
     static readonly string[] SampleNames = { "عميل نموذجي", "مورد نموذجي", "مصروف نموذجي" };
     static string SampleWhere => "name in ('" + string.Join("','", SampleNames) + "')";
 
@@ -205,7 +222,10 @@ public class AccountsTests
             using (var zip = new ZipArchive(new MemoryStream(sample.Body)))
                 Assert.Contains("رصيد دائن", new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd());
 
-            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", sample.Body);
+            // an empty parent is the default parent (123), not a group whose name is empty
+            Db.Exec("insert into account_tree(id, name, parent_id, p) values(4299, '', 42, 1) on conflict do nothing");
+            var book = WithoutParent(sample.Body);
+            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", book);
             page.AssertNoError();
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1");
             Assert.Equal("/pages/add_account_tree.aspx", page.Uri.AbsolutePath);
@@ -215,13 +235,13 @@ public class AccountsTests
             Assert.Equal(-2500m, Db.Scalar("select sum(case when t_cus_id=b_id then -out_ else \"in\"*out_ end) from cus_tr_curr_view where b_name='مورد نموذجي' and comp_id=1"));
 
             page = site.Get("pages/excel_import_account.aspx");
-            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", sample.Body);
+            page = site.Upload(page, "ASPxUploadControl2", "accounts.xlsx", book);
             page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1");
             Assert.Equal("/pages/excel_import_account.aspx", page.Uri.AbsolutePath);
             Assert.Contains("\"cpFailure\":true", page.Html);
             Assert.Equal(3, Regex.Matches(page.Document.QuerySelector("[id$=ASPxGridView1]").TextContent, "الحساب موجود مسبقا").Count);
             Assert.Equal(1L, Db.Scalar("select count(*) from transactions t join customers c on c.id=t.cus_id where c.name='عميل نموذجي'"));
         }
-        finally { DeleteAccounts(SampleWhere); }
+        finally { DeleteAccounts(SampleWhere); Db.Exec("delete from account_tree where id=4299"); }
     }
 }

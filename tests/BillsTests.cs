@@ -178,6 +178,18 @@ public class BillsTests
     }
 
     [Fact]
+    public void MenuLinkOpensABlankBillAfterAnOpenedOne()
+    {
+        var site = SignedIn();
+        int bill = NewBill(1, 1, NewItem("قائمة جديدة " + Tag), 1, 5);
+        Assert.Equal(bill.ToString(), Field(Open(site, 1, bill), "tr_id"));
+        var link = site.Get("Default.aspx").Document.QuerySelectorAll("a").First(a => a.TextContent.Trim() == "فاتورة بيع");
+        var page = site.Get(link.GetAttribute("href"));
+        Assert.NotEqual(bill.ToString(), Field(page, "tr_id"));
+        Assert.Null(Cell(page, 0, "item_id"));
+    }
+
+    [Fact]
     public void PageMethodsFindTheItemByBarcodeAndGiveItsUnitsPriceAndStock()
     {
         var site = SignedIn();

@@ -71,6 +71,17 @@ public class ItemsTests
     }
 
     [Fact]
+    public void SavingAnItemKeepsItsUnchangedUnitFactor()
+    {
+        var site = SignedIn();
+        int item = NewItem("عامل " + Tag), carton = NewUnit("كرتونة " + Tag);
+        Db.Exec($"insert into unit_item(item_id, unit_id, u_val) values({item}, {carton}, 12)");   // a carton of 12 pieces
+        var page = StartEdit(site, site.Get("pages/items.aspx"), "ASPxGridView1", Id($"select count(*) from items where comp_id=1 and id<{item}"));
+        Save(site, page, "ASPxGridView1", new() { ["remarks"] = "ملاحظة" }).AssertNoError();
+        Assert.Equal("12", Db.Scalar($"select u_val from unit_item where item_id={item} and unit_id={carton}").ToString());
+    }
+
+    [Fact]
     public void ItemsGridRefusesDuplicateNameOrBarcode()
     {
         var site = SignedIn();

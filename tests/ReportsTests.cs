@@ -175,9 +175,10 @@ public class ReportsTests : IDisposable
         var site = Login();
         var page = site.Get("pages/report_balance_sheet.aspx");
         page.AssertNoError();
-        foreach (var from in new[] { "2031-05-05", "" })
+        // a period, an end date only (the stock as it was then, before the sale), no dates
+        foreach (var (from, to) in new[] { ("2031-05-05", "2031-05-31"), ("", "2031-05-07"), ("", "") })
         {
-            page = site.PostBack(page, page.UniqueId("ASPxCallbackPanel1"), "100", Dates(page, from, from == "" ? "" : "2031-05-31"));
+            page = site.PostBack(page, page.UniqueId("ASPxCallbackPanel1"), "100", Dates(page, from, to));
             string assets = page.Document.QuerySelector("[id$=ASPxLabel1]").TextContent, debts = page.Document.QuerySelector("[id$=ASPxLabel2]").TextContent;
             Assert.Equal(assets, debts);
             Assert.Contains("مخزون البضاعة", page.Document.QuerySelector("[id*=ASPxGridView2]").TextContent);

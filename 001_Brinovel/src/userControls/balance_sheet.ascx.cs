@@ -188,7 +188,7 @@ public partial class userControls_balance_sheet : mohaseb.ControlBase
 +" and  (a.b_id not in (-14))" + "                           group by a.f_name,a.f_id ,a.date_\n"
 
             + (acc_p_id.Equals("1") ? " union all select '12999',-1000000,'مخزون البضاعة',"
-            + (f_date_inp.Equals("%") ? " get_items_cost_total('%'," + comp_id + ")" : " get_items_cost_total('" + t_date_inp + "'," + comp_id + ")-get_items_cost_total((date '" + f_date_inp + "' - 1)::text," + comp_id + ")") + 
+            + (f_date_inp.Equals("%") ? " get_items_cost_total('" + t_date_inp + "'," + comp_id + ")" : " get_items_cost_total('" + t_date_inp + "'," + comp_id + ")-get_items_cost_total((date '" + f_date_inp + "' - 1)::text," + comp_id + ")") + 
 			" ,0,0,1,date('now'),0,'' " 
 			: " union all select '21999',-1000000,'أرباح/خسائر (غير مرحلة)',"
 			+" get_accounts_total_report("+comp_id+",'" + f_date_inp + "','" + t_date_inp + "') " 

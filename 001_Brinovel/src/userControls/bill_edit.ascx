@@ -231,7 +231,7 @@
     function bill_end(s, e) {
         var vi = e.visibleIndex, api = bill_api(), it = api.GetCellValue(vi, 'item_id');
         if (bill_f == 'item_id' && it != null) {
-            if (!isNaN(it)) return bill_item(vi);
+            if (bill_ed('item_id').GetSelectedItem()) return bill_item(vi);   // picked from the list, else a barcode
             PageMethods.ProcessRequest_item_id(String(it), function (r) {
                 if (!r) return cp.PerformCallback(String(it));
                 api.SetCellValue(vi, 'item_id', +r[0], r[1]); bill_item(vi);

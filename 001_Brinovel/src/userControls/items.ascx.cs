@@ -342,7 +342,7 @@ values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs(1/{
         {
             if (e.NewValues["unit_item_id"] != null && e.NewValues["unit_item_val"] != null && e.NewValues["unit_item_val"].ToString() != "0" && e.Keys["unit_item_id_no"] != null && !object.Equals(e.NewValues["unit_item_id"], e.NewValues["unit_id"]))
             {
-                qq = string.Format(@"update unit_item set unit_id='{11}',u_val=abs(1/{12}::numeric) 
+                qq = string.Format(@"update unit_item set unit_id='{11}',u_val=case when round(1/u_val,6)={12} then u_val else abs(1/{12}::numeric) end 
 where id='{14}'", vals);
                 db.excute_query_update_del(qq);
             }

@@ -187,7 +187,7 @@
     function offer_end(s, e) {
         var vi = e.visibleIndex, api = offer_api(), it = api.GetCellValue(vi, 'item_id');
         if (offer_f == 'item_id' && it != null) {
-            if (!isNaN(it)) return offer_item(vi);
+            if (offer_ed('item_id').GetSelectedItem()) return offer_item(vi);   // picked from the list, else a barcode
             PageMethods.ProcessRequest_item_id(String(it), function (r) {
                 if (!r) return offer_popup(pc_add_item, String(it));
                 api.SetCellValue(vi, 'item_id', +r[0], r[1]); offer_item(vi);

@@ -29,7 +29,7 @@ function se_start(s, e) { se_f = e.focusedColumn.fieldName; if (se_f == 'unit_id
 function se_end(s, e) {
     var vi = e.visibleIndex, api = se_api(), it = api.GetCellValue(vi, 'item_id');
     if (se_f == 'item_id' && it != null) {
-        if (!isNaN(it)) return se_item(vi);
+        if (se_ed('item_id').GetSelectedItem()) return se_item(vi);   // picked from the list, else a barcode
         PageMethods.ProcessRequest_item_id(String(it), function (r) {
             if (!r) return cp.PerformCallback(String(it));
             api.SetCellValue(vi, 'item_id', +r[0], r[1]); se_item(vi);
