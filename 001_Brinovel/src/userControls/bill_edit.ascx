@@ -233,7 +233,7 @@
         if (bill_f == 'item_id' && it != null) {
             if (bill_ed('item_id').GetSelectedItem()) return bill_item(vi);   // picked from the list, else a barcode
             PageMethods.ProcessRequest_item_id(String(it), function (r) {
-                if (!r) return cp.PerformCallback(String(it));
+                if (!r) return isNaN(it) ? cp.PerformCallback(String(it)) : api.SetCellValue(vi, 'item_id', null);   // an unknown number is no item
                 api.SetCellValue(vi, 'item_id', +r[0], r[1]); bill_item(vi);
             });
         }

@@ -189,7 +189,7 @@
         if (offer_f == 'item_id' && it != null) {
             if (offer_ed('item_id').GetSelectedItem()) return offer_item(vi);   // picked from the list, else a barcode
             PageMethods.ProcessRequest_item_id(String(it), function (r) {
-                if (!r) return offer_popup(pc_add_item, String(it));
+                if (!r) return isNaN(it) ? offer_popup(pc_add_item, String(it)) : api.SetCellValue(vi, 'item_id', null);   // an unknown number is no item
                 api.SetCellValue(vi, 'item_id', +r[0], r[1]); offer_item(vi);
             });
         }
