@@ -75,13 +75,29 @@ namespace DB
 			return value_ == null ? "" : value_.Replace("'", "''");
 		}
 
-        public string excute_query(string sql )
+		// SQL values go as ODBC parameters: each ? in the statement takes the next of args, in order.
+		private static void add_params(OdbcCommand comm, object[] args)
+		{
+			comm.Parameters.Clear();
+			if (args != null) foreach (object a in args) comm.Parameters.AddWithValue("", a ?? DBNull.Value);
+		}
+
+		// A statement with its values, for ExecuteTransaction.
+		public class sql_p
+		{
+			public string sql;
+			public object[] args;
+			public sql_p(string sql_, params object[] args_) { sql = sql_; args = args_; }
+		}
+
+        public string excute_query(string sql, params object[] args)
 		{
 			string _id=null;
 			OdbcConnection conn = new OdbcConnection(conn_string);
 			OdbcCommand comm2 = new OdbcCommand();
 			comm2.Connection=conn;
 			comm2.CommandText=sql;
+			add_params(comm2, args);
 			try
 			{
                 conn.Open();
@@ -103,13 +119,14 @@ namespace DB
 		}
 
 
-        public string[] excute_query_row(string sql)
+        public string[] excute_query_row(string sql, params object[] args)
         {
             string[] _id = null;
             OdbcConnection conn = new OdbcConnection(conn_string);
             OdbcCommand comm2 = new OdbcCommand();
             comm2.Connection = conn;
             comm2.CommandText = sql;
+            add_params(comm2, args);
             try
             {
                 conn.Open();
@@ -136,13 +153,14 @@ namespace DB
 
         }
 
-        public List<ArrayList> excute_query_list(string sql)
+        public List<ArrayList> excute_query_list(string sql, params object[] args)
         {
             List<ArrayList> retval = new List<ArrayList>();
             OdbcConnection conn = new OdbcConnection(conn_string);
             OdbcCommand comm2 = new OdbcCommand();
             comm2.Connection = conn;
             comm2.CommandText = sql;
+            add_params(comm2, args);
             try
             {
                 conn.Open();
@@ -181,6 +199,7 @@ namespace DB
 				OdbcDataReader dr=comm2.ExecuteReader();
 				if (dr.Read())
                     _id= dr[0].ToString();
+				dr.Close();
 				return _id;
 			}
 			catch (Exception exc)
@@ -193,7 +212,7 @@ namespace DB
 		}
 
 
-		public int excute_query_update_del(string sql )
+		public int excute_query_update_del(string sql, params object[] args)
 		{
             OdbcConnection conn = new OdbcConnection(conn_string);
 			OdbcCommand comm2 = new OdbcCommand();
@@ -202,6 +221,7 @@ namespace DB
 			try
 			{
 				comm2.CommandText=sql;
+				add_params(comm2, args);
                 conn.Open();
 				ret_= comm2.ExecuteNonQuery();
                 conn.Close();
@@ -215,7 +235,7 @@ namespace DB
 
 				insert_log(exception+":"+sql.Replace("'","*"));
 				if (!(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
-					HttpContext.Current.Response.Write(exception+":"+sql+"<br>");
+					HttpContext.Current.Response.Write(HttpUtility.HtmlEncode(exception+":"+sql)+"<br>");
 				return ret_;
 			}
 		}
@@ -237,7 +257,7 @@ namespace DB
 
 				insert_log(exception+":"+sql.Replace("'","*"));
 				if (!(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
-					HttpContext.Current.Response.Write(exception+":"+sql+"<br>");
+					HttpContext.Current.Response.Write(HttpUtility.HtmlEncode(exception+":"+sql)+"<br>");
 				return ret_;
 			}
 		}
@@ -266,7 +286,7 @@ namespace DB
 			}
 		}
 
-		public DataTable Get_Data(string sql )
+		public DataTable Get_Data(string sql, params object[] args)
 		{
             OdbcConnection conn = new OdbcConnection(conn_string);
             DataTable dt = null;
@@ -275,6 +295,7 @@ namespace DB
             try
             {
                 comm2.CommandText = sql;
+                add_params(comm2, args);
                 
                 conn.Open();
                 OdbcDataAdapter adp = new OdbcDataAdapter(comm2);
@@ -450,8 +471,8 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 		public int get_doc_tr_id_check2(string bill_no,int tr_type,string tr_id,string comp_id)
 		{
 			int id=0;
-			string sql="select count(*) from transactions where p_ref_no='"+escape_sql(bill_no)+"' and tr_type="+tr_type+" and p_id="+tr_id+" and comp_id="+comp_id ;
-			id= int.Parse(excute_query(sql));
+			string sql="select count(*) from transactions where p_ref_no=? and tr_type=? and p_id=? and comp_id=?" ;
+			id= int.Parse(excute_query(sql, bill_no, tr_type, tr_id, comp_id));
 
 			return id;
 		}
@@ -459,8 +480,8 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 		public int get_bill_tr_id_check2(string bill_no,int tr_type,string comp_id)
 		{
 			int id=0;
-			string sql="select count(*) from bills where bill_no2='"+escape_sql(bill_no)+"' and tr_type="+tr_type+"  and comp_id="+comp_id ;
-			id= int.Parse(excute_query(sql));
+			string sql="select count(*) from bills where bill_no2=? and tr_type=?  and comp_id=?" ;
+			id= int.Parse(excute_query(sql, bill_no, tr_type, comp_id));
 
 			return id;
 		}
@@ -468,13 +489,13 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 		public int get_doc_tr_id_check(string  bill_no, int bill_id,string tr_id,string comp_id)
 		{
 			int id=0;
-			string sql="select count(*) from transactions where p_ref_no='"+escape_sql(bill_no)+"' and bill_id="+bill_id+" and p_id="+tr_id+" and comp_id="+comp_id ;
-			id= int.Parse(excute_query(sql));
+			string sql="select count(*) from transactions where p_ref_no=? and bill_id=? and p_id=? and comp_id=?" ;
+			id= int.Parse(excute_query(sql, bill_no, bill_id, tr_id, comp_id));
 
 			return id;
 		}
 
-		public int ExecuteTransaction(params string[] sql_s)
+		public int ExecuteTransaction(params object[] sql_s)
 		{
 			int ret = 0;
 			using (OdbcConnection conn = new OdbcConnection(conn_string))
@@ -492,8 +513,10 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 					comm.Transaction = trans_w;
 					for (int i=0;i<sql_s.Length;++i)
 					{
-						if (string.IsNullOrEmpty(sql_s[i])) continue;
-						comm.CommandText=sql_s[i];
+						sql_p s = sql_s[i] as sql_p ?? new sql_p(sql_s[i] as string);
+						if (string.IsNullOrEmpty(s.sql)) continue;
+						comm.CommandText=s.sql;
+						add_params(comm, s.args);
 						comm.ExecuteNonQuery();
 					}
 
@@ -504,7 +527,7 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 				{
 					try
 					{
-						trans_w.Rollback();
+						if (trans_w != null) trans_w.Rollback();
 						insert_log("exe_transaction:"+exc.Message+":"+comm.CommandText.Replace ("'","*"));
 					}
 					catch {}
@@ -519,10 +542,10 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 			OdbcCommand comm2 = new OdbcCommand();
 			comm2.Connection = conn;
 
-			conn.Open();
 			XmlDocument doc=new XmlDocument ();
 			doc.XmlResolver = null;
 			doc.Load(file_path);
+			conn.Open();
 			XmlNodeList nodes = doc.GetElementsByTagName("statement");
 			foreach(XmlNode n in nodes)
 			{
@@ -547,10 +570,10 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 		public double get_item_price( string item_id,string curr_id,int tr_type,bool is_back,string r_tr_id,int org_tr_type,string unit_name )
 		{
 			double bal=0;
-			string sql=string.Format(@"select get_item_price({0},{1},{2},{3}
-                ,{4},{5},'{6}')",item_id,curr_id,tr_type,
-				is_back,r_tr_id,org_tr_type,escape_sql(unit_name));
-			string bal_s = excute_query(sql);
+			string sql=@"select get_item_price(?,?,?,?
+                ,?,?,?)";
+			string bal_s = excute_query(sql, item_id,curr_id,tr_type,
+				is_back,r_tr_id,org_tr_type,unit_name);
 			bal=double.Parse(bal_s);
 			return bal;
 		}
@@ -564,34 +587,34 @@ and a.comp_id = '"+escape_sql(comp_id)+@"' and a.b_name = '"+escape_sql(cus_id)+
 
 		public double get_item_cost( string item_id)
 		{
-			string bal=excute_query(string.Format(@" select d.n_u as _id from items_cost_calc d where d.ctid=  ( select max(e.ctid) from items_cost_calc e where e.item_id={0} )",item_id));
+			string bal=excute_query(@" select d.n_u as _id from items_cost_calc d where d.ctid=  ( select max(e.ctid) from items_cost_calc e where e.item_id=? )",item_id);
 			if(bal == null) return 0;
 			return double.Parse(bal);
 		}
 
 		public double get_item_cost( string item_id,string date_,string comp_id_)
 		{
-			string bal=excute_query(string.Format(@" select d.n_u as _id from items_cost_calc d,items a where d.item_id=a.id and a.comp_id='{2}' and d.ctid=  ( select max(e.ctid) from items_cost_calc e where e.item_id={0}  and e.date_<=date('{1}') )",item_id,escape_sql(date_),escape_sql(comp_id_) ));
+			string bal=excute_query(@" select d.n_u as _id from items_cost_calc d,items a where d.item_id=a.id and a.comp_id=? and d.ctid=  ( select max(e.ctid) from items_cost_calc e where e.item_id=?  and e.date_<=date(?) )",comp_id_,item_id,date_ );
 			if(bal == null) return 0;
 			return double.Parse(bal);
 		}
 
 		public double get_item_u_val(string item_id_,string unit_name_,	string comp_id_)
 		{
-			string bal=excute_query(string.Format(@"select a.u_val from unit_item a, units b,items c
-where a.unit_id = b.id and a.item_id=c.id and c.comp_id='{2}'
-                    and a.item_id={0} and b.name='{1}' ",item_id_,escape_sql(unit_name_),escape_sql(comp_id_)));
+			string bal=excute_query(@"select a.u_val from unit_item a, units b,items c
+where a.unit_id = b.id and a.item_id=c.id and c.comp_id=?
+                    and a.item_id=? and b.name=? ",comp_id_,item_id_,unit_name_);
 			if(bal == null) return 0;
 			return double.Parse(bal);
 		}
 
 		public double get_currency_price(string curr_id,string date_)
 		{
-			string bal=excute_query(string.Format(@" select price from currency_price
-		where curr_id={0} and
-		date('{1}')
+			string bal=excute_query(@" select price from currency_price
+		where curr_id=? and
+		date(?)
 		between f_date and
-		COALESCE(t_date,date('{2}'))",curr_id,escape_sql(date_),escape_sql(date_)));
+		COALESCE(t_date,date(?))",curr_id,date_,date_);
 			if(bal == null) return 1;
 			return double.Parse(bal);
 
@@ -625,22 +648,24 @@ where a.unit_id = b.id and a.item_id=c.id and c.comp_id='{2}'
 
 		public DataTable get_tr_currency_list(string bill_id,string usre_id,string session_id)
 		{
-			DataTable dt=Get_Data(string.Format(@"select  a.curr_id as _id,b.name  
+			DataTable dt=Get_Data(@"select  a.curr_id as _id,b.name  
           ,a.curr_price price from tr_p_temps a,currency b 
-                         where a.bill_id={0} and a.curr_id=b.id and a.curr_id<>0
-                    and user_id={1} and session_id='{2}'
+                         where a.bill_id=? and a.curr_id=b.id and a.curr_id<>0
+                    and user_id=? and session_id=?
                          union
                          select  a.p_curr_id as _id,b.name  ,a.p_curr_price price 
                          from tr_p_temps a,currency b 
-                         where a.bill_id={0} and a.p_curr_id=b.id and a.p_curr_id<>0 
-            and user_id={1} and session_id='{2}'
-                         order by 1 desc ",bill_id,usre_id,escape_sql(session_id)));
+                         where a.bill_id=? and a.p_curr_id=b.id and a.p_curr_id<>0 
+            and user_id=? and session_id=?
+                         order by 1 desc ",bill_id,usre_id,session_id,bill_id,usre_id,session_id);
 
 			return dt;
 		}
 
 		public int create_inv_check_view(string br_id,string f_bill_no,string t_bill_no,string inv_date)
 		{
+			// A view's DDL takes no parameters: the branch and bill ids go in as numbers.
+			br_id = int.Parse(br_id).ToString(); f_bill_no = int.Parse(f_bill_no).ToString(); t_bill_no = int.Parse(t_bill_no).ToString();
 			string del_view =@"drop view if EXISTS inv_check_v_"+br_id;
 			string sql = @" create view inv_check_v_"+br_id+@" as select aa.id as _id ,aa.f2 br_id,aa._id br_name,aa.id item_id,aa.f1 item_name,COALESCE((select name from units where id=aa.unit_id),'') unit_item
 ,COALESCE(bb.inv_qty,0) inv_qty,COALESCE(aa.f3,0) br_qty,COALESCE(bb.inv_qty,0)-COALESCE(aa.f3,0) diff_qty,aa.item_cost
@@ -673,7 +698,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 		public int get_inv_check_cnt(string cond_,string br_id)
 		{
 			int ret=0;
-			ret=int.Parse(excute_query(@"SELECT count(*) as _id from inv_check_v_"+br_id+
+			ret=int.Parse(excute_query(@"SELECT count(*) as _id from inv_check_v_"+int.Parse(br_id)+
                @" where round(diff_qty::numeric,7) "+cond_));
 			return ret;
 		}
@@ -689,8 +714,8 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 		public int get_bill_tr_id(int tr_type,int is_back,string br_id)
 		{
 			int id=0;
-			string sql=string.Format("select COALESCE(max(a.bill_no2),0)+1   as _id from bills a where a.tr_type={0} and a.is_back={1} and a.br_id={2} ",new string[]{tr_type+"",is_back+"",br_id});
-			id= int.Parse(excute_query(sql));
+			string sql="select COALESCE(max(a.bill_no2),0)+1   as _id from bills a where a.tr_type=? and a.is_back=? and a.br_id=? ";
+			id= int.Parse(excute_query(sql, tr_type, is_back, br_id));
 			return id;
 		}
 
@@ -704,16 +729,16 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 		public DataTable get_bill_info(string tr_id_)
 		{
 			DataTable dt=null;
-			string sql=string.Format(@"select a.id _id, f.name f1,( case when COALESCE(a.bill_no2::text,'')='' then a.id else a.bill_no2 end) f2,a.date_::text f3,COALESCE((select name from customers where id=a.cus_id and comp_id=a.comp_id),a.param2) f4,c.name f5,(case when a.is_back=0 then b.qty else -1*b.qty end) f6, (case  when a.tr_type=1 and a.is_back=0 then b.qty_pr*b.sls_u_price  when a.tr_type=1 and a.is_back=1 then -1*b.qty_pr*b.sls_u_price  when a.tr_type=2 and a.is_back=0 then b.qty_pr*cost_price  when a.tr_type=2 and a.is_back=1 then -1*b.qty_pr*cost_price  else 0 end )*b.u_val f7,d.name f8, round((b.qty*b.d_amount)::numeric,2) f9,a.remarks f10,g.name f11,a.remarks f12  ,(select code from units where id=b.unit_id) f13  ,(case  when a.tr_type=1 and a.is_back=0 then b.sls_u_price  when a.tr_type=1 and a.is_back=1 then -1*b.sls_u_price  when a.tr_type=2 and a.is_back=0 then cost_price  when a.tr_type=2 and a.is_back=1 then -1*cost_price  else 0 end )*b.u_val f14 ,( case when COALESCE(b.remark,'')='' then '' else ' '||b.remark end) f15  from bills_v a,bill_transactions_v b,items c,currency d,branches f,bill_type g where a.id=b.bill_id and b.item_id=c.id and a.curr_id=d.id  and a.br_id=f.id  and a.bill_type=g.id and a.id ={0} ",tr_id_);
-			dt= Get_Data(sql);
+			string sql=@"select a.id _id, f.name f1,( case when COALESCE(a.bill_no2::text,'')='' then a.id else a.bill_no2 end) f2,a.date_::text f3,COALESCE((select name from customers where id=a.cus_id and comp_id=a.comp_id),a.param2) f4,c.name f5,(case when a.is_back=0 then b.qty else -1*b.qty end) f6, (case  when a.tr_type=1 and a.is_back=0 then b.qty_pr*b.sls_u_price  when a.tr_type=1 and a.is_back=1 then -1*b.qty_pr*b.sls_u_price  when a.tr_type=2 and a.is_back=0 then b.qty_pr*cost_price  when a.tr_type=2 and a.is_back=1 then -1*b.qty_pr*cost_price  else 0 end )*b.u_val f7,d.name f8, round((b.qty*b.d_amount)::numeric,2) f9,a.remarks f10,g.name f11,a.remarks f12  ,(select code from units where id=b.unit_id) f13  ,(case  when a.tr_type=1 and a.is_back=0 then b.sls_u_price  when a.tr_type=1 and a.is_back=1 then -1*b.sls_u_price  when a.tr_type=2 and a.is_back=0 then cost_price  when a.tr_type=2 and a.is_back=1 then -1*cost_price  else 0 end )*b.u_val f14 ,( case when COALESCE(b.remark,'')='' then '' else ' '||b.remark end) f15  from bills_v a,bill_transactions_v b,items c,currency d,branches f,bill_type g where a.id=b.bill_id and b.item_id=c.id and a.curr_id=d.id  and a.br_id=f.id  and a.bill_type=g.id and a.id =? ";
+			dt= Get_Data(sql, tr_id_);
 			return dt;
 		}
 
 		public DataTable get_bill_info2(string tr_id_)
 		{
 			DataTable dt=null;
-			string sql=string.Format(@"select a.id _id, f.name f1,f.id f2,a.tr_type f3,a.tran_status f4,a.is_back f5,a.bill_no f6,(select name from tran_type where id=a.tr_type) f7,a.remarks f8,'' f9,'' f10,a.d_amount,a.tax_amount,a.amount ,a.d_amount+a.tax_amount+a.amount total,a.time_ from bills_v a,branches f where  a.br_id=f.id and a.id ={0} ",tr_id_);
-			dt= Get_Data(sql);
+			string sql=@"select a.id _id, f.name f1,f.id f2,a.tr_type f3,a.tran_status f4,a.is_back f5,a.bill_no f6,(select name from tran_type where id=a.tr_type) f7,a.remarks f8,'' f9,'' f10,a.d_amount,a.tax_amount,a.amount ,a.d_amount+a.tax_amount+a.amount total,a.time_ from bills_v a,branches f where  a.br_id=f.id and a.id =? ";
+			dt= Get_Data(sql, tr_id_);
 			return dt;
 		}
 
@@ -1041,6 +1066,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 					System.Drawing.Image.GetThumbnailImageAbort myCallBack =new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
 					Bitmap myBitmap = new Bitmap(fileName);
 					myThumbnail = myBitmap.GetThumbnailImage(size_,size_,myCallBack,System.IntPtr.Zero);
+					myBitmap.Dispose();
 				}
 				else
 				{
@@ -1134,12 +1160,12 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 		public byte[] generate_qr(string comp_id_,string bill_id_,string tr_type_)
 		{
 			byte[] ret =null;
-			string sql_stat = string.Format(@"select a.id bill_id,a.date_::text||' '|| a.time_ date_time
+			string sql_stat = @"select a.id bill_id,a.date_::text||' '|| a.time_ date_time
 ,b.name comp_name,b.tax_no tax_no,a.amount tot_amount,a.tax_amount tax_amount
 from bills a,companies b
-where a.comp_id=b.id and a.id={0} and a.tr_type={1} and b.id={2}",bill_id_,tr_type_,comp_id_);
+where a.comp_id=b.id and a.id=? and a.tr_type=? and b.id=?";
 			insert_log(sql_stat);
-			DataTable dt=Get_Data(sql_stat);
+			DataTable dt=Get_Data(sql_stat, bill_id_, tr_type_, comp_id_);
             if (dt != null && dt.Rows.Count > 0)
             {
 
