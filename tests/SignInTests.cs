@@ -46,6 +46,13 @@ public class SignInTests
         back = site.Click(login, "btnLogin", new Dictionary<string, string> { [login.NameOf("tbUserName")] = "admin", [login.NameOf("tbPassword")] = "admin" });
         Assert.Equal("/pages/contact_us.aspx", back.Uri.AbsolutePath);
 
+        // a url of another site is not followed: the login ends on the home page
+        site = new Site();
+        login = site.Get("Account/Login.aspx?url=" + Uri.EscapeDataString("http://example.invalid/pages/upgrade.aspx"));
+        back = site.Click(login, "btnLogin", new Dictionary<string, string> { [login.NameOf("tbUserName")] = "admin", [login.NameOf("tbPassword")] = "admin" });
+        Assert.Equal(new Uri(Site.Url).Authority, back.Uri.Authority);
+        Assert.EndsWith("/Default.aspx", back.Uri.AbsolutePath);
+
         var wrong = new Site().Login("admin", "not-the-password");
         Assert.EndsWith("/Account/Login.aspx", wrong.Uri.AbsolutePath);
         Assert.Contains("Invalid user", wrong.Html);
@@ -192,6 +199,22 @@ public class SignInTests
             Assert.EndsWith("/Account/Login.aspx", site.Get("Default.aspx").Uri.AbsolutePath);
         }
         finally { DropUser("i3_pw"); }
+    }
+
+    [Fact]
+    public void APasswordWithABackslashSignsInAfterTheChange()
+    {
+        MakeUser("i3_bs", "old-pw");
+        try
+        {
+            var site = new Site();
+            site.Login("i3_bs", "old-pw");
+            var page = site.Get("Account/ChangePassword.aspx");
+            site.Click(page, "btnChangePassword", new Dictionary<string, string> { [page.NameOf("tbCurrentPassword")] = "old-pw", [page.NameOf("tbPassword")] = @"new\pw" });
+            Assert.Equal(@"new\pw", Db.Scalar("select pw from users where username='i3_bs'"));
+            Assert.EndsWith("/Default.aspx", new Site().Login("i3_bs", @"new\pw").Uri.AbsolutePath);
+        }
+        finally { DropUser("i3_bs"); }
     }
 
     [Fact]

@@ -73,7 +73,7 @@ support@vendor.example
 
       private void update_db_thread()
       {
-          ThreadStart ts = new ThreadStart(update_db);
+          ThreadStart ts = new ThreadStart(() => { lock (update_lock) update_db(); });
           Thread t1 = new Thread(ts);
           t1.Start();
       }
@@ -90,10 +90,10 @@ support@vendor.example
           if (Application["db_date"] == null || app_ver == null || app_ver != DB.fun.app_ver || Application["db_date"].ToString() != System.DateTime.Now.ToShortDateString())
           {
               Application["db_date"] = DateTime.Now.ToShortDateString();
-              db.read_xml_file(Server.MapPath("sql\\sql.xml"));
-              db.read_xml_file(Server.MapPath("sql\\fn.xml"));
-              db.read_xml_file(Server.MapPath("sql\\all.xml"));
-              db.read_xml_file(Server.MapPath("sql\\tree.xml"));
+              db.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/sql.xml"));
+              db.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/fn.xml"));
+              db.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/all.xml"));
+              db.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/tree.xml"));
 
           }
 

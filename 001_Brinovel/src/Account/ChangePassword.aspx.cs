@@ -43,8 +43,8 @@ public partial class ChangePassword : PageBase,IRequiresSessionState
         var manager = Context.GetOwinContext().GetUserManager<CustomUserManager>();
         CustomSignInManager signInManager = Context.GetOwinContext().Get<CustomSignInManager>();
         DB.fun db = define_db();
-        string s = "update users set pw='" + escape_sql(tbPassword.Text) + "' where id='" + escape_sql(User.Identity.GetUserId()) + "' and pw='"+escape_sql(tbCurrentPassword.Text)+"';";
-        int r = db.excute_query_update_del(s);
+        string s = "update users set pw=? where id=? and pw=?;";
+        int r = db.excute_query_update_del(s, tbPassword.Text, User.Identity.GetUserId(), tbCurrentPassword.Text);
         if (r==1)
         {
             CustomUser cu = new CustomUser();

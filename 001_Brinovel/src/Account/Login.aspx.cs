@@ -33,7 +33,7 @@ public partial class Login : PageBase
 
     private void update_db_thread()
     {
-        ThreadStart childref = new ThreadStart(update_db);
+        ThreadStart childref = new ThreadStart(() => { lock (update_lock) update_db(); });
         Thread childThread = new Thread(childref);
         childThread.Start();
     }
@@ -47,10 +47,10 @@ public partial class Login : PageBase
         string check_ver = conn.excute_query("select name from app_ver where name='"+DB.fun.app_ver+"'");
         if (Application["db_date"] == null || check_ver == null || check_ver != DB.fun.app_ver || Application["db_date"].ToString() != DateTime.Now.ToShortDateString())
         {
-            conn.read_xml_file(Server.MapPath("~/sql/sql.xml"));
-            conn.read_xml_file(Server.MapPath("~/sql/fn.xml"));  
-            conn.read_xml_file(Server.MapPath("~/sql/all.xml"));  
-            conn.read_xml_file(Server.MapPath("~/sql/tree.xml"));  
+            conn.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/sql.xml"));
+            conn.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/fn.xml"));  
+            conn.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/all.xml"));  
+            conn.read_xml_file(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "sql/tree.xml"));  
             Application["db_date"] = DateTime.Now.ToShortDateString();
         }
         if ( Application["block_date"] == null || !DB.fun.block_done  || Application["block_date"].ToString() != DateTime.Now.ToShortDateString())
@@ -77,7 +77,9 @@ public partial class Login : PageBase
     private void open_request_page()
     {
         string login_url = Convert.ToString(Request.QueryString["url"]);
-        if (!string.IsNullOrEmpty(login_url))
+        Uri site_url; // the pages send their own absolute address: followed only on this site
+        if (Uri.TryCreate(login_url, UriKind.Absolute, out site_url) && site_url.Authority == Request.Url.Authority) login_url = site_url.PathAndQuery;
+        if (IdentityHelper.IsLocalUrl(login_url))
         {
             Response.Redirect(login_url);
             return;

@@ -95,11 +95,14 @@ values('{0}','{1}','{0}',(select min(id) from branches where id>=0),1,0,'{2}')",
         return IdentityResult.Failed("No such external login.");
     }
 
-    // A six-digit code for the user and number, valid during the hour it is made.
+    // A random key made once per application, that only the server holds.
+    private static readonly byte[] phone_code_key = new HMACSHA256().Key;
+
+    // A six-digit code for the user and number, valid during the hour it is made, keyed with the server's secret.
     public override string GenerateChangePhoneNumberToken(string userId, string phoneNumber)
     {
         string text = userId + "|" + phoneNumber + "|" + DateTime.UtcNow.ToString("yyyyMMddHH") + "|" + HttpRuntime.AppDomainAppId;
-        byte[] hash = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
+        byte[] hash = new HMACSHA256(phone_code_key).ComputeHash(Encoding.UTF8.GetBytes(text));
         return (BitConverter.ToUInt32(hash, 0) % 1000000).ToString("D6");
     }
 
@@ -126,9 +129,14 @@ public class ApplicationSignInManager : CustomSignInManager
 
 public static class IdentityHelper
 {
+    public static bool IsLocalUrl(string url)
+    {
+        return !string.IsNullOrEmpty(url) && ((url[0] == '/' && (url.Length == 1 || (url[1] != '/' && url[1] != '\\'))) || (url.Length > 1 && url[0] == '~' && url[1] == '/'));
+    }
+
     public static void RedirectToReturnUrl(string returnUrl, HttpResponse response)
     {
-        if (!string.IsNullOrEmpty(returnUrl) && returnUrl.StartsWith("/") && !returnUrl.StartsWith("//"))
+        if (IsLocalUrl(returnUrl))
             response.Redirect(returnUrl);
         else
             response.Redirect("~/");

@@ -55,6 +55,7 @@ where a.id={0} and c.role_id=a.role_id and c.page_priv_id=b.id and b.page_id={1}
 public class PageBase : System.Web.UI.Page
 {
     public bool pageView, pageAdd, pageEdit, pageDelete;
+    protected static readonly object update_lock = new object(); // one schema/licence update (Login, Default) at a time
 
     public DB.fun define_db()
     {

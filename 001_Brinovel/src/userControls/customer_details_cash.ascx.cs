@@ -97,6 +97,7 @@ public partial class userControls_customer_details_cash : mohaseb.ControlBase
             case "Edit":
                 {
                    
+                    if (ASPxGridView1.FocusedRowIndex < 0) break;
                     string url = get_tr_url();
                     Response.Redirect(url);
                     break;

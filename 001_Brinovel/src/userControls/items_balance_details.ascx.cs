@@ -56,6 +56,7 @@ public partial class userControls_items_balance_details : mohaseb.ControlBase
                Response.Redirect("add_daily.aspx");
                break;
            case "Edit":
+               if (ASPxGridView1.FocusedRowIndex < 0) break;
                Response.Redirect(get_tr_url());
                break;
             

@@ -115,6 +115,7 @@ public partial class userControls_items_balance_list : ControlBase
                 Response.Redirect("add_daily.aspx");
                 break;
                 case "Edit":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["item_details_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
                 Session["item_details_br_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "br_id").ToString();
                  

@@ -192,7 +192,7 @@ protected void ASPxGridView1_HtmlRowCreated(object sender, DevExpress.Web.ASPxGr
 
     protected void ASPxGridView1_DetailRowExpandedChanged(object sender, ASPxGridViewDetailRowEventArgs e)
     {
-        ASPxVerticalGrid detailGrid = ASPxGridView1.FindDetailRowTemplateControl(ASPxGridView1.FindVisibleIndexByKeyValue(this.ASPxGridView1.GetMasterRowKeyValue()), "ASPxGridView2") as ASPxVerticalGrid;
+        ASPxVerticalGrid detailGrid = ASPxGridView1.FindDetailRowTemplateControl(e.VisibleIndex, "ASPxGridView2") as ASPxVerticalGrid;
         if (detailGrid != null)
             detailGrid.DataBind();
     }
