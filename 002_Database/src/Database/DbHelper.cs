@@ -76,10 +76,11 @@ namespace DB
 		}
 
 		// SQL values go as ODBC parameters: each ? in the statement takes the next of args, in order.
+		// A double goes as the text that SQL built from it held (the driver would send all its 17 digits).
 		private static void add_params(OdbcCommand comm, object[] args)
 		{
 			comm.Parameters.Clear();
-			if (args != null) foreach (object a in args) comm.Parameters.AddWithValue("", a ?? DBNull.Value);
+			if (args != null) foreach (object a in args) comm.Parameters.AddWithValue("", a is double ? ((double)a).ToString(CultureInfo.InvariantCulture) : (a ?? DBNull.Value));
 		}
 
 		// A statement with its values, for ExecuteTransaction.
