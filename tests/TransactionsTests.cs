@@ -71,6 +71,55 @@ public class TransactionsTests
     }
 
     [Fact]
+    public void VoucherKeepsApostrophesInRemarksAndTheCashName()
+    {
+        string party = Unique("عميل سند"), cash = Unique("صندوق O'Brien"), note = Unique("سند O'Brien");
+        var site = Login();
+        try
+        {
+            int id = Account(party), cashId = Account(cash.Replace("'", "''"), 121);
+            var page = site.Get("pages/add_doc.aspx?t=5");
+            page = Callback(site, page, "3", new Fields { [Uc + "hf"] = $"{{\"cbVal\":\"{cash}\"}}" });
+            string grid = page.UniqueId("ASPxGridView1");
+            page = site.PostBack(page, grid, "UPDATEEDIT", new Fields { [grid + ":NC"] = "2", [Uc + "remarks"] = note,
+                [grid + ":N0:cus_name"] = id.ToString(), [grid + ":N0:amount"] = "50", [grid + ":N0:curr_name"] = "0", [grid + ":N0:remarks"] = "دفعة O'Brien",
+                [grid + ":N1:cus_name"] = id.ToString(), [grid + ":N1:amount"] = "20", [grid + ":N1:curr_name"] = "0" });
+            page.AssertNoError();
+            Assert.Contains("دفعة O'Brien", page.Document.QuerySelector("[id$=ASPxGridView1]").TextContent);
+            Assert.Equal($"دفعة O'Brien|{cashId},{note}|{cashId}", Db.Scalar($"select string_agg(concat_ws('|',remarks,cash_id),',' order by no_) from tr_p_temps where cus_id={id}"));
+            page = site.PostBack(page, grid, "UPDATEEDIT", new Fields { [grid + ":B0:remarks"] = "دفعة O'Neil" });
+            Assert.Equal("دفعة O'Neil", Db.Scalar($"select remarks from tr_p_temps where cus_id={id} order by no_ limit 1"));
+
+            // A saved voucher of that cash account opens with its own line only (the cash line is left out).
+            int pId = Convert.ToInt32(Db.Scalar("select coalesce(max(p_id),0)+1 from transactions"));
+            Db.Exec($@"insert into transactions(p_id,p_amount,p_ref_no,p_remarks,cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,user_id,r_user_id,comp_id,remarks)
+                values ({pId},30,4322,'{note.Replace("'", "''")}',{id},30,-1,0,0,-3,5,{cashId},'2024-01-13','2024-01-13',1,1,1,'سطر'),
+                       ({pId},30,4322,'{note.Replace("'", "''")}',{cashId},30,1,0,0,-3,5,{cashId},'2024-01-13','2024-01-13',1,1,1,'قبض')");
+            page = Toolbar(site, site.Get("pages/report_docs.aspx"), note, "Edit");
+            Assert.Contains(party, Assert.Single(page.Document.QuerySelectorAll("[id$=ASPxGridView1] tr[data-vi]")).TextContent);
+        }
+        finally { Cleanup(party, cash.Replace("'", "''")); }
+    }
+
+    [Fact]
+    public void UnknownAccountInTheCallbackKeepsTheVoucherLines()
+    {
+        string party = Unique("عميل محفوظ"), name = Unique("حساب من السند");
+        var site = Login();
+        try
+        {
+            int id = Account(party);
+            var page = site.Get("pages/add_doc.aspx?t=5");
+            page = AddLines(site, page, new[] { ("cus_name", id.ToString()), ("amount", "40"), ("curr_name", "0"), ("remarks", "دفعة") });
+            page = Callback(site, page, name);
+            Assert.Equal("1", page.Value(Uc + "add_account$ASPxPopupControl2"));
+            Assert.Contains(party, Assert.Single(page.Document.QuerySelectorAll("[id$=ASPxGridView1] tr[data-vi]")).TextContent);
+            Assert.Equal(1L, Db.Scalar($"select count(*) from tr_p_temps where cus_id={id}"));
+        }
+        finally { Cleanup(party, name); }
+    }
+
+    [Fact]
     public void PaymentVoucherStopsAtTheCashBalanceLessPendingLines()
     {
         string party = Unique("مورد سند"), cash = Unique("صندوق سند");
@@ -213,6 +262,29 @@ public class TransactionsTests
     }
 
     [Fact]
+    public void JournalLinesKeepApostrophesAndFollowTheDate()
+    {
+        string debit = Unique("حساب ملاحظة");
+        var site = Login();
+        try
+        {
+            int d = Account(debit);
+            var page = site.Get("pages/add_daily.aspx");
+            string grid = page.UniqueId("ASPxGridView1");
+            page = site.PostBack(page, grid, "UPDATEEDIT", new Fields { [grid + ":NC"] = "1", [grid + ":N0:cus_name"] = d.ToString(),
+                [grid + ":N0:cr_amount"] = "100.1", [grid + ":N0:curr_name"] = "0", [grid + ":N0:remarks"] = "O'Brien", [Uc + "remarks"] = "قيد O'Neil" });
+            page.AssertNoError();
+            Assert.Equal("O'Brien|قيد O'Neil|100.1", Db.Scalar($"select concat_ws('|',remarks,p_remarks,out) from tr_p_temps where cus_id={d}"));
+            page = site.PostBack(page, grid, "UPDATEEDIT", new Fields { [grid + ":B0:remarks"] = "O'Hara" });
+            page.AssertNoError();
+            Assert.Equal("O'Hara", Db.Scalar($"select remarks from tr_p_temps where cus_id={d}"));
+            page = Callback(site, page, "2", new Fields { [Uc + "date_"] = "2024-02-03" });
+            Assert.Equal("2024-02-03|2024-02-03", Db.Scalar($"select concat_ws('|',date_,p_date) from tr_p_temps where cus_id={d}"));
+        }
+        finally { Cleanup(debit); }
+    }
+
+    [Fact]
     public void JournalsListPrintsAndOpensAJournal()
     {
         string debit = Unique("حساب قيد"), note = Unique("قيد مسجل");
@@ -242,6 +314,30 @@ public class TransactionsTests
             Assert.Equal(2L, Db.Scalar($"select count(*) from transactions where p_id={pId}"));
         }
         finally { Cleanup(debit); }
+    }
+
+    [Fact]
+    public void EmptyJournalAndVoucherListsIgnoreEditAndPrint()
+    {
+        Db.WaitForSchema();
+        string user = Unique("t_list").Replace(' ', '_');
+        int role = Convert.ToInt32(Db.Scalar($"insert into roles(name) values('{user}') returning id"));
+        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id in (2,3)");
+        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',1,1,{role})");
+        try
+        {
+            var site = new Site();
+            site.Login(user, "pw");
+            foreach (var list in new[] { "pages/report_daily.aspx", "pages/report_docs.aspx" })
+            {
+                var page = site.Get(list);
+                page.AssertNoError();
+                Assert.Empty(page.Document.QuerySelectorAll("tr[data-vi]"));
+                foreach (var arg in new[] { "TOOLBAR|Edit", "TOOLBAR|Print", "CUSTOMCALLBACK|1" })
+                    site.PostBack(page, page.UniqueId("ASPxGridView1"), arg).AssertNoError();
+            }
+        }
+        finally { Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}"); }
     }
 
     [Fact]

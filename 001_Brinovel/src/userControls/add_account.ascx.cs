@@ -41,9 +41,9 @@ public partial class userControls_add_account : ControlBase
             comp_id = Session["comp_id"].ToString();
             user_id = Session["user_id"].ToString();
             DB.fun db = define_db();
-            string sql = string.Format(@"insert into customers(name,acc_p_id,comp_id,acc_no) values('{0}','{1}','{2}',
-get_acc_no('{1}', {2}))", acc_name_add.Text.Replace("'", "''"), acc_parent_add.Value.ToString(), comp_id);
-            int val = db.excute_query_update_del(sql);
+            string sql = @"insert into customers(name,acc_p_id,comp_id,acc_no) values(?,?,?,
+get_acc_no(?, ?))";
+            int val = db.excute_query_update_del(sql, acc_name_add.Text, acc_parent_add.Value.ToString(), comp_id, acc_parent_add.Value.ToString(), comp_id);
             if (val > 0)
                 ASPxPopupControl2.ShowOnPageLoad = false;
         }

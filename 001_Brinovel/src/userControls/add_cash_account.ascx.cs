@@ -29,7 +29,7 @@ public partial class userControls_add_cash_account : mohaseb.ControlBase
     {
         if (e.Parameter.Length > 0)
         {
-            comp_id = e.Parameter.ToString();
+            comp_id = Session["comp_id"].ToString();
             account_money.Validate();
             if (account_money.Text.Length <= 0)
             {

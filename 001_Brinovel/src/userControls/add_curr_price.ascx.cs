@@ -60,10 +60,10 @@ public partial class userControls_add_curr_price : mohaseb.ControlBase
 
             DB.fun db = define_db();
 
-            string qq = string.Format(@"insert into currency_price(curr_id,f_date,price)
-values((select id from currency where name='{0}'),'{1}',abs({2}))", sql_text(curr_name_.Text), sql_text(curr_price_date_.Text.ToString()), curr_price_value.Text );
+            string qq = @"insert into currency_price(curr_id,f_date,price)
+values((select id from currency where name=?),?,abs(?::numeric))";
 
-            int res = db.excute_query_update_del(qq);
+            int res = db.excute_query_update_del(qq, curr_name_.Text, curr_price_date_.Text.ToString(), curr_price_value.Text);
 
 
             db.excute_query(@"update tr_p_temps set curr_id=curr_id,p_curr_id=p_curr_id where (curr_id!=0 or p_curr_id!=0) ;");

@@ -53,10 +53,12 @@ public partial class userControls_daily_list : mohaseb.ControlBase
                 Response.Redirect("add_daily.aspx");
                 break;
             case "Edit":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["daily_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "p_id" }).ToString();
                 Response.Redirect("add_daily.aspx");
                 break;
             case "Print":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["daily_p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "p_id" }).ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_daily.aspx";
@@ -71,6 +73,7 @@ public partial class userControls_daily_list : mohaseb.ControlBase
         {
             if (e.Parameters == "1")
             {
+                if (ASPxGridView1.FocusedRowIndex < 0) return;
                 Session["daily_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "p_id" }).ToString();
                 DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_daily.aspx");
 

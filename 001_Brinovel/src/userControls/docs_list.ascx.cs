@@ -61,11 +61,13 @@ public partial class userControls_docs_list : ControlBase
                 Response.Redirect("add_doc.aspx?t=5");
                 break;
             case "Edit":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["doc_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id").ToString();
                 Session["tr_type"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "tr_type").ToString();
                 Response.Redirect("add_doc.aspx?t=" + Session["tr_type"].ToString());
                 break;
             case "Print":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["doc_p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id").ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_doc.aspx";
@@ -82,6 +84,7 @@ public partial class userControls_docs_list : ControlBase
         {
             if (e.Parameters == "1")
             {
+                if (ASPxGridView1.FocusedRowIndex < 0) return;
                 Session["doc_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id").ToString();
                 Session["tr_type"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "tr_type").ToString();
                 ASPxWebControl.RedirectOnCallback("add_doc.aspx?t=" + Session["tr_type"].ToString());

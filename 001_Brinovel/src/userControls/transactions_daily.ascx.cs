@@ -199,25 +199,25 @@ private int insert_row(OrderedDictionary NewValues)
         DB.fun db = define_db();
         
         object[] p1 = {
-                       sql_text(NewValues["cus_name"]),date_.Text,
+                       NewValues["cus_name"],date_.Text,
                       (NewValues["cr_amount"] == null || Math.Abs(Double.Parse(NewValues["cr_amount"].ToString()))==0) ? "-1" : "1",
                       Math.Abs(Double.Parse(NewValues["cr_amount"].ToString()))+Math.Abs(Double.Parse(NewValues["db_amount"].ToString())),
-                      sql_text(NewValues["remarks"]),"-2",
+                      NewValues["remarks"] ?? "","-2",
                       br_id,comp_id,
                       NewValues["curr_name"],br_id,user_id,
                       Session["session_id"],curr.Value,
-                      tr_id.Text,sql_text(remarks.Text),doc_ref_no.Text
+                      tr_id.Text,remarks.Text,doc_ref_no.Text
                      };
        
         
-        String q6 = string.Format(@"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,
+        String q6 = @"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,
             curr_id,user_id,session_id,param2,p_curr_id,p_id,p_remarks,p_ref_no)
-            values('{0}',date('{1}'),date('{1}'),'{2}','{3}','{4}','{5}'
-            ,{8},{10},'{11}',''
-            ,{12},'{13}','{14}','{15}')
- ", p1);
+            values(?,date(?),date(?),?,?,?,?
+            ,?,?,?,''
+            ,?,?,?,?)
+ ";
 
-       return db.excute_query_update_del(q6);        
+       return db.excute_query_update_del(q6, p1[0], p1[1], p1[1], p1[2], p1[3].ToString(), p1[4], p1[5], p1[8], p1[10], p1[11], p1[12], p1[13], p1[14], p1[15]);        
     }
     private int update_row(OrderedDictionary NewValues, OrderedDictionary Keys)
     {
@@ -234,24 +234,24 @@ private int insert_row(OrderedDictionary NewValues)
         
        
         object[] p1 = {
-                       sql_text(NewValues["cus_name"]),date_.Text,
+                       NewValues["cus_name"],date_.Text,
                       (Math.Abs(Double.Parse(NewValues["cr_amount"].ToString())) == 0 ) ? "-1" : "1",
                       Math.Abs(Double.Parse(NewValues["cr_amount"].ToString()))+Math.Abs(Double.Parse(NewValues["db_amount"].ToString())),
-                      sql_text(NewValues["remarks"]),"-2",
+                      NewValues["remarks"] ?? "","-2",
                       br_id,comp_id,
                       NewValues["curr_name"].ToString(),br_id,user_id,
                       Session["session_id"],curr.Value,
-                      tr_id.Text,sql_text(remarks.Text),doc_ref_no.Text,Keys["id"]
+                      tr_id.Text,remarks.Text,doc_ref_no.Text,Keys["id"]
                      };
        
-        String q6 = string.Format(@"update tr_p_temps set cus_id='{0}',
-date_=date('{1}'),""in_""='{2}',out='{3}',
-remarks='{4}',bill_id='{5}'
-,curr_id='{8}',user_id='{10}',session_id='{11}'
-,p_date=date('{1}'),p_curr_id={12},p_remarks='{14}'
-where no_='{16}' and session_id='{11}' and user_id={10};", p1);
+        String q6 = @"update tr_p_temps set cus_id=?,
+date_=date(?),""in_""=?,out=?,
+remarks=?,bill_id=?
+,curr_id=?,user_id=?,session_id=?
+,p_date=date(?),p_curr_id=?,p_remarks=?
+where no_=? and session_id=? and user_id=?;";
 
-        return db.excute_query_update_del(q6);
+        return db.excute_query_update_del(q6, p1[0], p1[1], p1[2], p1[3].ToString(), p1[4], p1[5], p1[8], p1[10], p1[11], p1[1], p1[12], p1[14], p1[16], p1[11], p1[10]);
 
         
     }
@@ -357,9 +357,9 @@ where no_='{16}' and session_id='{11}' and user_id={10};", p1);
         DB.fun db=define_db();                
         String q6="";
         if (!new_p_id)
-            q6 = String.Format(@"update tr_p_temps set curr_price=0,p_date=date('"+date_.Text+"'),date_=date('" + date_.Text + "'),p_curr_id='"+curr.Value+"',p_curr_price=0,curr_mod=0   where p_id=" + tr_id.Text +" and session_id='{0}' and user_id={1}",Session["session_id"],user_id);
+            q6 = "update tr_p_temps set curr_price=0,p_date=date(?),date_=date(?),p_curr_id=?,p_curr_price=0,curr_mod=0   where p_id=? and session_id=? and user_id=?";
 
-        if (db.excute_query_update_del(q6)>0)
+        if (db.excute_query_update_del(q6, date_.Text, date_.Text, curr.Value, tr_id.Text, Session["session_id"], user_id)>0)
             refresh_gv();
     }
     private void bill_save(bool reset)
@@ -376,36 +376,36 @@ where no_='{16}' and session_id='{11}' and user_id={10};", p1);
             return;
         object[] p1 = {
                        (tr_id.Text),GetTotalSummaryValue(),
-                      sql_text(remarks.Text),
+                      (remarks.Text),
                       (doc_ref_no.Text),
                       date_.Text,"-2",null,null,Session["session_id"],user_id,comp_id,user_id                      
                      };
         if (hf_opt.Get("cbVal").ToString() == "2")
-            p1[11] = db.excute_query(String.Format("select distinct r_user_id from transactions where p_id={0} and comp_id={10} \r\n   and bill_id=-2 and p_id<>0", p1));
-        String q6 = String.Format(@"update tr_p_temps set
-p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'
-where p_id={0} and session_id='{8}' and user_id='{9}'
-", p1);
+            p1[11] = db.excute_query("select distinct r_user_id from transactions where p_id=? and comp_id=? \r\n   and bill_id=-2 and p_id<>0", p1[0], p1[10]);
+        DB.fun.sql_p q6 = new DB.fun.sql_p(@"update tr_p_temps set
+p_amount=?,p_remarks=?,p_ref_no=?,p_date=date(?),date_=date(?),bill_id=?
+where p_id=? and session_id=? and user_id=?
+", p1[1].ToString(), p1[2], p1[3], p1[4], p1[4], p1[5], p1[0], p1[8], p1[9]);
         
-        String q7 = String.Format(@"delete from transactions 
-where p_id={0} and comp_id='{10}' and bill_id=-2 and p_id<>0 
-", p1);
+        DB.fun.sql_p q7 = new DB.fun.sql_p(@"delete from transactions 
+where p_id=? and comp_id=? and bill_id=-2 and p_id<>0 
+", p1[0], p1[10]);
 
-        String q9 = String.Format(
+        DB.fun.sql_p q9 = new DB.fun.sql_p(
       @"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
     ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,date_,
     p_date,curr_price,p_curr_price,curr_mod ,param1,param2,user_id,r_user_id,comp_id)
 
     select p_id,p_amount,p_remarks,p_ref_no
 ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,
-curr_mod ,param1,param2,user_id,{11},{10} 
-     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' "
-        ,p1);
+curr_mod ,param1,param2,user_id,?::integer,?::integer 
+     from tr_p_temps where p_id=? and session_id=? and user_id=? "
+        ,p1[11], p1[10], p1[0], p1[8], p1[9]);
         int q10 = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
-            q10 = db.ExecuteTransaction(new string[] { q6, q7, q9 });
+            q10 = db.ExecuteTransaction(new object[] { q6, q7, q9 });
         else
-            q10 = db.ExecuteTransaction(new string[] { q6, q9 });
+            q10 = db.ExecuteTransaction(new object[] { q6, q9 });
         
         
         if (q10 > 0)
@@ -451,12 +451,12 @@ curr_mod ,param1,param2,user_id,{11},{10}
        
 
         
-        String q7 = String.Format(@"delete from transactions 
-where p_id={0} and comp_id='{10}' and bill_id=-2 and p_id<>0 
-", p1);
+        DB.fun.sql_p q7 = new DB.fun.sql_p(@"delete from transactions 
+where p_id=? and comp_id=? and bill_id=-2 and p_id<>0 
+", p1[0], p1[10]);
 
       
-        int  q10 = db.ExecuteTransaction(new string[] { q7 });
+        int  q10 = db.ExecuteTransaction(new object[] { q7 });
       
 
         if (q10 > 0)

@@ -168,31 +168,31 @@ public partial class userControls_transactions_doc_in : mohaseb.ControlBase
         string query = string.Format(@"delete from tr_p_temps where check_user(user_id,{0}) and session_id='{1}' ", user_id, Session["session_id"]);
         db1.excute_query_update_del(query);
     }
-    private string update_p_remarks()
+    private DB.fun.sql_p update_p_remarks()
     {
-        return string.Format(@"update tr_p_temps set remarks='"+remarks.Text+"' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='"+tr_id.Text+"' ", user_id, Session["session_id"]);
+        return new DB.fun.sql_p(@"update tr_p_temps set remarks=? where (remarks is null or remarks='') and user_id=? and session_id=? and p_id=? ", remarks.Text, user_id, Session["session_id"], tr_id.Text);
     }
     private void get_temp_TRS(string session_id, string comp_id_, string user_id_, string tr_id_, string tr_type_)
     {
         reset_table();
         DB.fun db1 = this.define_db();
-        string query1 = string.Format(@"delete from tr_p_temps where p_id={0} and session_id='{1}' 
-and check_user(user_id,{2}) ",tr_id_, session_id, user_id_);
+        DB.fun.sql_p query1 = new DB.fun.sql_p(@"delete from tr_p_temps where p_id=? and session_id=? 
+and check_user(user_id,?) ",tr_id_, session_id, user_id_);
 
-        string text = string.Format(@"
+        DB.fun.sql_p text = new DB.fun.sql_p(@"
 insert into tr_p_temps(p_id,p_amount,date_,p_date,p_remarks,p_ref_no 
              ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,tr_type,cash_id
              ,curr_price,p_curr_price,curr_mod ,param1,param2,session_id,user_id) 
              select  p_id,p_amount,date_,p_date,p_remarks,p_ref_no 
              ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,tr_type,cash_id
-			 ,curr_price,p_curr_price,curr_mod ,param1,param2,'{2}','{3}' 
+			 ,curr_price,p_curr_price,curr_mod ,param1,param2,?,? 
              from transactions_v
-where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}') 
- and tr_type={4}
+where bill_id=-3 and p_id=? and comp_id=? and check_user(r_user_id,?) 
+ and tr_type=?
 
-", tr_id_, comp_id_, session_id, user_id_, tr_type_);
+", session_id, user_id_, tr_id_, comp_id_, user_id_, tr_type_);
 
-        db1.ExecuteTransaction(new string[] { query1, text });
+        db1.ExecuteTransaction(new object[] { query1, text });
         delete_cash_transactions();
 
     }
@@ -267,10 +267,10 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
 
         DB.fun db1 = this.define_db();
         object[] parameters = { NewValues["cus_name"],
-                                 date_.Text,
+                                 date_.Text, date_.Text,
                                  (int.Parse(ASPxRadioButtonList2.Value.ToString())==5)? "-1":"1",
                                  Math.Abs(double.Parse(NewValues["amount"].ToString())),
-                                 NewValues["remarks"],
+                                 Convert.ToString(NewValues["remarks"]),
                                  "-3",
                                  fund_name.Text,
                                  comp_id,
@@ -281,18 +281,18 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
         remarks.Text,doc_ref_no.Text};
 
 
-        string query = string.Format(@"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,cash_id,
+        string query = @"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,cash_id,
             curr_id,tr_type,user_id,session_id,param2,p_curr_id,p_id,p_remarks,p_ref_no)
-            values('{0}',date('{1}'),date('{1}'),'{2}','{3}','{4}','{5}'
-            ,(select id from customers where name='{6}' and comp_id={7}),{8},{9},{10},'{11}',''
-            ,{12},'{13}','{14}','{15}')
-", parameters);
+            values(?,date(?),date(?),?,?,?,?
+            ,(select id from customers where name=? and comp_id=?),?,?,?,?,''
+            ,?,?,?,?)
+";
 
-        string query_remark_update = update_p_remarks();
+        DB.fun.sql_p query_remark_update = update_p_remarks();
 
-        int flag = db1.excute_query_update_del(query);
+        int flag = db1.excute_query_update_del(query, parameters);
         if(flag>0)
-            db1.excute_query_update_del(query_remark_update);
+            db1.excute_query_update_del(query_remark_update.sql, query_remark_update.args);
         return flag;
     }
     private int update_row(OrderedDictionary NewValues, OrderedDictionary Keys)
@@ -308,7 +308,7 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
                                  date_.Text,
                                  (int.Parse(ASPxRadioButtonList2.Value.ToString())==5)? "-1":"1",
                                  Math.Abs(double.Parse(NewValues["amount"].ToString())),
-                                 NewValues["remarks"],
+                                 Convert.ToString(NewValues["remarks"]),
                                  "-3",
                                  fund_name.Text,
                                  comp_id,
@@ -319,18 +319,19 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
         remarks.Text,doc_ref_no.Text,Keys["id"]};
 
 
-        string query = string.Format(@"update tr_p_temps set cus_id='{0}',
-date_=date('{1}'),""in_""='{2}',out='{3}',
-remarks='{4}',bill_id='{5}',cash_id=(select id from customers where name='{6}' and comp_id={7})
-,curr_id='{8}',tr_type='{9}',user_id='{10}',session_id='{11}'
-,p_date=date('{1}'),p_curr_id={12},p_remarks='{14}'
-where no_='{16}' and session_id='{11}' and user_id={10};", parameters);
+        string query = @"update tr_p_temps set cus_id=?,
+date_=date(?),""in_""=?,out=?,
+remarks=?,bill_id=?,cash_id=(select id from customers where name=? and comp_id=?)
+,curr_id=?,tr_type=?,user_id=?,session_id=?
+,p_date=date(?),p_curr_id=?,p_remarks=?
+where no_=? and session_id=? and user_id=?;";
 
-        string query_remark_update = update_p_remarks();
+        DB.fun.sql_p query_remark_update = update_p_remarks();
 
-        int flag = db1.excute_query_update_del(query);
+        int flag = db1.excute_query_update_del(query, parameters[0], parameters[1], parameters[2], parameters[3], parameters[4], parameters[5], parameters[6], parameters[7],
+            parameters[8], parameters[9], parameters[10], parameters[11], parameters[1], parameters[12], parameters[14], parameters[16], parameters[11], parameters[10]);
         if (flag > 0)
-            db1.excute_query_update_del(query_remark_update);
+            db1.excute_query_update_del(query_remark_update.sql, query_remark_update.args);
         return flag;
     }
     private int delete_row(OrderedDictionary NewValues, OrderedDictionary Keys)
@@ -490,37 +491,37 @@ where no_='{16}' and session_id='{11}' and user_id={10};", parameters);
             ASPxFormLayout1.FindItemOrGroupByName("form_title").Caption = "سند صرف";
             ASPxFormLayout1.FindItemOrGroupByName("form_accounts").Caption = "إلى حسابات:";
         }
-        string query = "";
+        DB.fun.sql_p query = null;
         if (!new_p_id)
-            query = string.Format(
-@"update tr_p_temps set curr_price=0,p_date=date('" + date_.Text + @"'),date_=date('" + date_.Text + @"')
-,p_curr_id='" + curr.Value + @"',p_curr_price=0,curr_mod=0
+            query = new DB.fun.sql_p(
+@"update tr_p_temps set curr_price=0,p_date=date(?),date_=date(?)
+,p_curr_id=?,p_curr_price=0,curr_mod=0
 
-,cash_id=(select id from customers where name='" + fund_name.Text + @"'  and comp_id='"+comp_id+@"') 
+,cash_id=(select id from customers where name=?  and comp_id=?) 
   where 
-p_id=" + tr_id.Text + @" and session_id='{0}' and user_id={1}", Session["session_id"], user_id);
+p_id=? and session_id=? and user_id=?", date_.Text, date_.Text, curr.Value, fund_name.Text, comp_id, tr_id.Text, Session["session_id"], user_id);
         else
-            query = string.Format(
-@"update tr_p_temps set curr_price=0,p_date=date('" + date_.Text + @"'),date_=date('" + date_.Text + @"'),p_curr_id='" + curr.Value + @"',p_curr_price=0,curr_mod=0
-,cash_id=(select id from customers where name='" + fund_name.Text + @"'  and comp_id='" + comp_id + @"')   , p_id=" + tr_id.Text + @",tr_type=" + ASPxRadioButtonList2.Value.ToString() + ",in_=" + iin + @"  where 
-session_id='{0}' and user_id={1}
-", Session["session_id"], user_id);
+            query = new DB.fun.sql_p(
+@"update tr_p_temps set curr_price=0,p_date=date(?),date_=date(?),p_curr_id=?,p_curr_price=0,curr_mod=0
+,cash_id=(select id from customers where name=?  and comp_id=?)   , p_id=?,tr_type=?,in_=?  where 
+session_id=? and user_id=?
+", date_.Text, date_.Text, curr.Value, fund_name.Text, comp_id, tr_id.Text, ASPxRadioButtonList2.Value.ToString(), iin, Session["session_id"], user_id);
        
 
 
        
 
-        int flag = db1.excute_query_update_del(query);
+        int flag = db1.excute_query_update_del(query.sql, query.args);
         if (flag > 0)
             refresh_gv();
     }
 
     private void delete_cash_transactions()
     {
-        string query = string.Format(@"delete from tr_p_temps where bill_id=-3 and cus_id=cash_id 
+        DB.fun.sql_p query = new DB.fun.sql_p(@"delete from tr_p_temps where bill_id=-3 and cus_id=cash_id 
                and in_<>(case when tr_type=6 then 1 when tr_type=5 then -1 else 0 end)
           and cash_id=
-         (select id from customers where name = '" + get_fund_name() + "' and comp_id=" + comp_id + ") and session_id='{0}' and check_user(user_id,{1})", Session["session_id"], user_id);
+         (select id from customers where name = ? and comp_id=?) and session_id=? and check_user(user_id,?)", get_fund_name(), comp_id, Session["session_id"], user_id);
 
         string query1 = string.Format(@"update tr_p_temps set curr_price=0 where curr_id=0
     and session_id='{0}' and user_id={1}", Session["session_id"], user_id);
@@ -531,7 +532,7 @@ session_id='{0}' and user_id={1}
         and check_user(user_id,{1})", Session["session_id"], user_id);
 
         DB.fun db1 = this.define_db();
-        db1.ExecuteTransaction(new string[] { query, query1,query2 });
+        db1.ExecuteTransaction(new object[] { query, query1,query2 });
 
     }
     public string get_fund_name()
@@ -539,9 +540,9 @@ session_id='{0}' and user_id={1}
         if (Session["doc_tr_id"] ==null || Session["doc_tr_id"].ToString().Length==0)
             return fund_name.Text;
         DB.fun db1 = this.define_db();
-        string query = string.Format(@"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
-                and p_id={0} and session_id='{1}' and user_id={2} order by no_ limit 1", Session["doc_tr_id"], Session["session_id"],user_id);
-        return db1.excute_query(query);
+        string query = @"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
+                and p_id=? and session_id=? and user_id=? order by no_ limit 1";
+        return db1.excute_query(query, Session["doc_tr_id"], Session["session_id"],user_id);
 
     }
     private void bill_save(bool reset)
@@ -574,55 +575,55 @@ session_id='{0}' and user_id={1}
         user_id
         };
         if (hf_opt.Get("cbVal").ToString() == "2" && Session["doc_tr_id"]!=null && Session["doc_tr_id"].ToString() != "")
-            parameters[11] = db1.excute_query(string.Format(@"select distinct r_user_id from transactions where p_id={0} and comp_id={10} 
-   and bill_id=-3 and p_id<>0", parameters));
+            parameters[11] = db1.excute_query(@"select distinct r_user_id from transactions where p_id=? and comp_id=? 
+   and bill_id=-3 and p_id<>0", parameters[0], parameters[10]);
 
 
-        string query1 = string.Format(@"update tr_p_temps set
-p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',
-cash_id=(select id from customers where name='{7}' and comp_id='{10}')
-where p_id={0} and session_id='{8}' and user_id='{9}'
-", parameters);
+        DB.fun.sql_p query1 = new DB.fun.sql_p(@"update tr_p_temps set
+p_amount=?,p_remarks=?,p_ref_no=?,p_date=date(?),date_=date(?),bill_id=?,tr_type=?,
+cash_id=(select id from customers where name=? and comp_id=?)
+where p_id=? and session_id=? and user_id=?
+", parameters[1], parameters[2], parameters[3], parameters[4], parameters[4], parameters[5], parameters[6], parameters[7], parameters[10], parameters[0], parameters[8], parameters[9]);
 
 
-        string query1_0 = string.Format(@"delete from transactions 
-where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ", parameters);
+        DB.fun.sql_p query1_0 = new DB.fun.sql_p(@"delete from transactions 
+where p_id=? and comp_id=? and bill_id=-3 and p_id<>0 ", parameters[0], parameters[10]);
 
 
 
-        string query1_1 = string.Format(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
+        DB.fun.sql_p query1_1 = new DB.fun.sql_p(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
     ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,date_,
     p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod ,param1,param2,user_id,r_user_id,comp_id)
 
     select p_id,p_amount,p_remarks,p_ref_no
 ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,tr_type,
-cash_id,curr_mod ,param1,param2,user_id,{11},{10} 
-     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' ", parameters);
+cash_id,curr_mod ,param1,param2,user_id,?,? 
+     from tr_p_temps where p_id=? and session_id=? and user_id=? ", parameters[11], parameters[10], parameters[0], parameters[8], parameters[9]);
 
-        string query1_2 = string.Format(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
+        DB.fun.sql_p query1_2 = new DB.fun.sql_p(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
           ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,date_,
           p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod,param2,user_id,r_user_id,comp_id )
           select p_id,p_amount,p_remarks,p_ref_no
           ,cash_id,t_cus_id
-          ,'{1}',in_*-1,
+          ,?,in_*-1,
           p_curr_id, p_curr_id
           , bill_id, 
-(select name from tran_type where id={6})||
+(select name from tran_type where id=?)||
 (case when p_remarks=null or p_remarks='' then '' else
 '/' || p_remarks end)
           || '#' || p_ref_no,
           date_, p_date,
           p_curr_price, p_curr_price
-          , tr_type, cash_id, curr_mod, param2,user_id,{11},{10}
-           from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' 
-order by p_id desc limit 1 ", parameters);
+          , tr_type, cash_id, curr_mod, param2,user_id,?,?
+           from tr_p_temps where p_id=? and session_id=? and user_id=? 
+order by p_id desc limit 1 ", parameters[1], parameters[6], parameters[11], parameters[10], parameters[0], parameters[8], parameters[9]);
 
         int flag = 0;
         
         if (hf_opt.Get("cbVal").ToString() == "2")
-            flag = db1.ExecuteTransaction(new string[] { query1, query1_0, query1_1, query1_2 });
+            flag = db1.ExecuteTransaction(new object[] { query1, query1_0, query1_1, query1_2 });
         else
-             flag = db1.ExecuteTransaction(new string[] { query1, query1_1, query1_2 });
+             flag = db1.ExecuteTransaction(new object[] { query1, query1_1, query1_2 });
 
         if (flag > 0)
         {
@@ -675,12 +676,12 @@ Session["session_id"],
 user_id,comp_id};
 
 
-        string query2 = string.Format(@"delete from transactions 
-where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
-", parameters);
+        DB.fun.sql_p query2 = new DB.fun.sql_p(@"delete from transactions 
+where p_id=? and comp_id=? and bill_id=-3 and p_id<>0 and tr_type=?
+", parameters[0], parameters[10], parameters[6]);
 
 
-        int flag = db1.ExecuteTransaction(new string[] { query2 });
+        int flag = db1.ExecuteTransaction(new object[] { query2 });
         if (flag > 0)
         {
             tr_id.Text = "";
@@ -783,7 +784,7 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
             if (!base.is_number(e.Parameter.ToString())
                 && base.check_cus_exist(e.Parameter.ToString(), comp_id) == 0)
             {
-                if (ASPxRadioButtonList2.Value != Request.QueryString["t"])
+                if (Convert.ToString(ASPxRadioButtonList2.Value) != Request.QueryString["t"])
                 {
                    
 

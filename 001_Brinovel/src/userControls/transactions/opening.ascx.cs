@@ -227,21 +227,22 @@ and bill_id=-1 and check_user(r_user_id,{2})", arr_current_bill);
 
         object[] arr_bill = new object[]
         {
-            sql_text(acc_name.Value),
-            sql_text(date_.Text),
+            acc_name.Value,
+            date_.Text,
             bill_id,//bill_type
             Math.Abs(double.Parse(amount.Text)),//the amount is always positive
-            sql_text(remarks.Text),
+            remarks.Text,
             "-1",//bill number will not be inserted
-            sql_text(hf.Get("cbVal") == null?fund_name.Text:hf.Get("cbVal")),//cf_id
+            hf.Get("cbVal") == null?fund_name.Text:hf.Get("cbVal"),//cf_id
             comp_id,
-            sql_text(curr.Value),
+            curr.Value,
             user_id
         };
-        int response1 = db.excute_query_update_del(String.Format(@"insert into transactions
+        int response1 = db.excute_query_update_del(@"insert into transactions
 (cus_id,date_,""in"",out,remarks,bill_id,fund_id,curr_id,r_user_id,user_id,comp_id) 
-values('{0}','{1}','{2}','{3}','{4}','{5}'
-            ,(select id from customers where name='{6}' and comp_id={7}),'{8}',{9},{9},{7})", arr_bill));
+values(?,?,?,?,?,?
+            ,(select id from customers where name=? and comp_id=?),?,?,?,?)", arr_bill[0], arr_bill[1], arr_bill[2], arr_bill[3], arr_bill[4],
+            arr_bill[5], arr_bill[6], arr_bill[7], arr_bill[8], arr_bill[9], arr_bill[9], arr_bill[7]);
         if (response1 <= 0)
         {
             return;
