@@ -184,6 +184,76 @@ public class OffersTests
     }
 
     [Fact]
+    public void OfferListDeleteNeedsTheDeletePrivilege()
+    {
+        Db.WaitForSchema();
+        int offer = NewOffer(NewItem("صلاحية " + Tag), 1, 5);
+        string user = "t9_" + Tag;
+        int role = Id($"insert into roles(name) values('{user}') returning id");
+        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id=13 and priv_id<>4");
+        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',1,1,{role})");
+        try
+        {
+            var site = new Site();
+            site.Login(user, "pw");
+            var list = site.Get("pages/report_offer.aspx");
+            string g = Grid(list), vi = Vi(list, offer);
+            list = site.PostBack(list, g, "DELETEROW|" + vi, new Dictionary<string, string> { [g] = vi });
+            list.AssertNoError();
+            Assert.Equal(1L, Db.Scalar($"select count(*) from bills2 where id={offer}"));
+            Assert.Equal(1L, Db.Scalar($"select count(*) from bill_transactions2 where bill_id={offer}"));
+        }
+        finally
+        {
+            Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
+        }
+    }
+
+    [Fact]
+    public void EmptyOffersListIgnoresEditAndPrint()
+    {
+        Db.WaitForSchema();
+        string user = "t9e_" + Tag;
+        int comp = Id($"insert into companies(name) values('{user}') returning id");
+        int br = Id($"insert into branches(name, comp_id) values('{user}', {comp}) returning id");
+        int role = Id($"insert into roles(name) values('{user}') returning id");
+        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id=13");
+        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',{br},{comp},{role})");
+        try
+        {
+            var site = new Site();
+            site.Login(user, "pw");
+            var list = site.Get("pages/report_offer.aspx");
+            Assert.Empty(list.Document.QuerySelectorAll("tr[data-vi]"));
+            foreach (var arg in new[] { "TOOLBAR|Edit", "TOOLBAR|Print", "CUSTOMCALLBACK|1" })
+                site.PostBack(list, Grid(list), arg).AssertNoError();
+        }
+        finally
+        {
+            Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
+            Db.Exec($"delete from branches where id={br}; delete from customers where comp_id={comp}; delete from companies where id={comp}");
+        }
+    }
+
+    // Lines go by their key (the stand-in grid, unlike DevExpress, also has the key among a deleted row's values).
+    [Fact]
+    public void LinesDeletedInTheEditorGridLeaveIt()
+    {
+        var site = SignedIn();
+        int item = NewItem("حذف سطر " + Tag);
+        var page = AddLine(site, NewOfferPage(site), item.ToString(), "حبة", "1", "5");
+        page = AddLine(site, page, item.ToString(), "حبة", "2", "5");
+        Assert.Equal(2, TempLines($"item_id={item}"));
+        string g = Grid(page);
+        page = site.PostBack(page, g, "UPDATEEDIT", new Dictionary<string, string> { [g + ":D0"] = "1" });   // batch delete
+        page.AssertNoError();
+        Assert.Equal(0, TempLines($"item_id={item} and qty=1"));
+        page = site.PostBack(page, g, "DELETEROW|0");   // the row's delete button
+        page.AssertNoError();
+        Assert.Equal(0, TempLines($"item_id={item}"));
+    }
+
+    [Fact]
     public void LineWithAnUnknownItemIsRefusedAndOffersTheNewItemPopup()
     {
         var site = SignedIn();

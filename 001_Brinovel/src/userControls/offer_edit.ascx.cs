@@ -111,14 +111,14 @@ public partial class userControls_offer_edit : mohaseb.ControlBase
 
         string q0 = string.Format(@"delete from items_temp where  session_id='{1}' 
 and check_user(user_id,{2}) ", tr_id_, session_id, user_id_);
-        string q = string.Format(@"
+        string q = @"
 insert into items_temp(item_id,item_type_id,qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,
 base_unit,tax_id,t_val,discount_id,d_val,session_id,user_id)
              select item_id,item_type_id,qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,
-base_unit,tax_id,t_val,discount_id,d_val,'{2}','{3}'
+base_unit,tax_id,t_val,discount_id,d_val,?,?
              from bill_transactions2 
-where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
-        fn.ExecuteTransaction(new string[] { q0, q});
+where bill_id=?  ";
+        fn.ExecuteTransaction(new object[] { q0, new DB.fun.sql_p(q, session_id, user_id_, tr_id_)});
         fn.insert_log("query=" + q0 + "\n" + q);
 
     }
@@ -169,27 +169,20 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
 
         DB.fun fn = define_db();
 
-        string q = string.Format(@"insert into items_temp(item_id,item_type_id,qty,qty_t,price,curr_id,remark,unit_id,u_val,
+        string q = @"insert into items_temp(item_id,item_type_id,qty,qty_t,price,curr_id,remark,unit_id,u_val,
 base_unit,qty_pr,tax_id,t_val,
 user_id,session_id)
-            values('{0}',(select item_type_id from items where id='{0}'),'{2}','{2}',
-get_item_base_price({0},'{1}',{3})
-,'{12}','{4}',(select id from units where name='{1}')
-            ,(select u_val from unit_item where item_id='{0}' and unit_id=(select id from units where name='{1}')),
-(select unit_id from items where id={0}),{2},{5},
-get_tax_value({5},{2}*{3}),
-{10},'{11}')",
-                            NewValues["item_id"],
-                            sql_text(NewValues["unit_id"]),
-                            Math.Abs(double.Parse(NewValues["qty"].ToString())),
-                            Math.Abs(double.Parse(NewValues["item_price"].ToString())),
-                            sql_text(NewValues["remark"]),
-                            NewValues["tax_id"],
-                            NewValues["item_total"],
-                            comp_id,
-                            "0", "0", user_id,
-                            Session["session_id"], curr.Value);
-        int n = fn.excute_query_update_del(q);
+            values(?,(select item_type_id from items where id=?),?,?,
+get_item_base_price(?,?,?)
+,?,?,(select id from units where name=?)
+            ,(select u_val from unit_item where item_id=? and unit_id=(select id from units where name=?)),
+(select unit_id from items where id=?),?,?,
+get_tax_value(?,?::numeric*?::numeric),
+?,?)";
+        object item = NewValues["item_id"], unit = NewValues["unit_id"], tax = NewValues["tax_id"], remark = NewValues["remark"] ?? "",
+            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())).ToString(), price = Math.Abs(double.Parse(NewValues["item_price"].ToString())).ToString();
+        int n = fn.excute_query_update_del(q, item, item, qty, qty, item, unit, price, curr.Value, remark, unit, item, unit, item, qty, tax,
+            tax, qty, price, user_id, Session["session_id"]);
         if (n > 0)
             refresh_gv();
         return n;
@@ -204,33 +197,24 @@ get_tax_value({5},{2}*{3}),
                 NewValues["item_price"] == null) return 0;
         DB.fun fn = define_db();
 
-        string q = string.Format(@"update items_temp set item_id='{0}',
-item_type_id=(select item_type_id from items where id='{0}'),unit_id=(select id from units where name='{1}'),qty={2},qty_t={2},qty_pr={2},
-price=get_item_base_price({0},'{1}',{3})
-,remark='{4}',
-u_val=(select u_val from unit_item where item_id={0} 
-and unit_id=(select id from units where name='{1}')
+        string q = @"update items_temp set item_id=?,
+item_type_id=(select item_type_id from items where id=?),unit_id=(select id from units where name=?),qty=?,qty_t=?,qty_pr=?,
+price=get_item_base_price(?,?,?)
+,remark=?,
+u_val=(select u_val from unit_item where item_id=? 
+and unit_id=(select id from units where name=?)
 )
-,curr_id={12},
-tax_id={5},t_val=get_tax_value({5},{2}*{3})
+,curr_id=?,
+tax_id=?,t_val=get_tax_value(?,?::numeric*?::numeric)
 
-,user_id='{10}',session_id='{11}'
+,user_id=?,session_id=?
 
-where no_='{16}' and session_id='{11}' and user_id={10};",
-                    NewValues["item_id"],
-                    sql_text(NewValues["unit_id"]),
-                    Math.Abs(double.Parse(NewValues["qty"].ToString())),
-                    Math.Abs(double.Parse(NewValues["item_price"].ToString())),
-                    sql_text(NewValues["remark"]),
-                    NewValues["tax_id"],
-                    NewValues["item_total"],
-                    comp_id,
-                    "0", "0", user_id,
-                    Session["session_id"], curr.Value, "",
-                    "",
-                    "", "", Keys["id"]);
+where no_=? and session_id=? and user_id=?;";
+        object item = NewValues["item_id"], unit = NewValues["unit_id"], tax = NewValues["tax_id"], remark = NewValues["remark"] ?? "",
+            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())).ToString(), price = Math.Abs(double.Parse(NewValues["item_price"].ToString())).ToString();
         string up = update_p_remarks();
-        int n2 = fn.excute_query_update_del(q);
+        int n2 = fn.excute_query_update_del(q, item, item, unit, qty, qty, qty, item, unit, price, remark, item, unit, curr.Value, tax,
+            tax, qty, price, user_id, Session["session_id"], Keys["id"], Session["session_id"], user_id);
         if (n2 > 0)
         {
             fn.excute_query_update_del(up);
@@ -244,19 +228,9 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
     {
         if (Keys["id"] == null) return 0;
         DB.fun fn = define_db();
-        string q = string.Format(@"delete from  items_temp  where no_='{12}' and session_id='{11}'
-        and user_id={10};",
-                    NewValues["item_id"],
-                    NewValues["unit_id"],
-                    NewValues["qty"],
-                    NewValues["item_price"],
-                    NewValues["remark"],
-                    "",
-                    NewValues["item_total"],
-                    comp_id,
-                    "0", "0", user_id,
-                    Session["session_id"], NewValues["id"]);
-        int n = fn.excute_query_update_del(q);
+        string q = @"delete from  items_temp  where no_=? and session_id=?
+        and user_id=?;";
+        int n = fn.excute_query_update_del(q, Keys["id"], Session["session_id"], user_id);
         if (n > 0)
             refresh_gv();
         return n;
@@ -354,13 +328,13 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
         DB.fun fn = define_db();
         string str = "";
         double val = Math.Abs(double.Parse(discount.Text.Length == 0 ? "0" : discount.Text));
-        str = string.Format(@"update items_temp set  curr_id='{2}',discount_id='{3}',d_val=" +
-(discount_type.Value.ToString() == "0" ? "get_disc_value(" + (discount_type.Value) + ", " + val + ", (qty * price * u_val)::numeric)" :
-"get_disc_value(" + (discount_type.Value) + ", " + val + "/(select count(*)::numeric from items_temp where session_id='{0}' and user_id={1}), (qty * price * u_val)::numeric)") +
-"   where session_id='{0}' and user_id={1}"
-            , Session["session_id"], user_id,
-curr.Value, discount_type.Value);
-        int res = fn.excute_query_update_del(str);
+        str = @"update items_temp set  curr_id=?,discount_id=?,d_val=" +
+(discount_type.Value.ToString() == "0" ? "get_disc_value(?, ?::numeric, (qty * price * u_val)::numeric)" :
+"get_disc_value(?, ?::numeric/(select count(*)::numeric from items_temp where session_id=? and user_id=?), (qty * price * u_val)::numeric)") +
+"   where session_id=? and user_id=?";
+        int res = discount_type.Value.ToString() == "0"
+            ? fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val.ToString(), Session["session_id"], user_id)
+            : fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val.ToString(), Session["session_id"], user_id, Session["session_id"], user_id);
         if (res > 0)
             refresh_gv();
     }
@@ -368,9 +342,9 @@ curr.Value, discount_type.Value);
     {
         if (Session["offer_tr_id"] == null || Session["offer_tr_id"].ToString().Length == 0) return fund_name.Text;
         DB.fun fn = define_db();
-        string q = string.Format(@"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
-                and p_id={0} and session_id='{1}' and user_id={2} order by no_ limit 1", Session["offer_tr_id"], Session["session_id"], user_id);
-        return fn.excute_query(q);
+        string q = @"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
+                and p_id=? and session_id=? and user_id=? order by no_ limit 1";
+        return fn.excute_query(q, Session["offer_tr_id"], Session["session_id"], user_id);
 
     }
 
@@ -384,75 +358,75 @@ curr.Value, discount_type.Value);
         string opt = hf_opt.Get("cbVal").ToString();
         object[] p = new object[30];
         p[0] = tr_id.Text;
-        p[1] = GetTotalSummaryValue_total();
-        p[2] = sql_text(remarks.Text);
+        p[1] = GetTotalSummaryValue_total().ToString();
+        p[2] = remarks.Text;
         p[3] = doc_ref_no.Text;
         p[4] = date_.Text;
         p[6] = 0;
-        p[7] = sql_text(fund_name.Text);
+        p[7] = fund_name.Text;
         p[8] = Session["session_id"];
         p[9] = user_id;
         p[10] = comp_id;
         p[11] = user_id;
         p[12] = Session["tr_type"];
-        p[13] = Math.Abs(double.Parse(GetTotalSummaryValue2().ToString()));
+        p[13] = Math.Abs(double.Parse(GetTotalSummaryValue2().ToString())).ToString();
         p[14] = discount_type.Value;
-        p[15] = GetTotalSummaryValue3();
+        p[15] = GetTotalSummaryValue3().ToString();
         p[16] = cus_name.Value;
         p[17] = curr.Value;
         p[18] = br_name.Value;
         p[19] = 0;
         p[20] = "0";
-        p[22] = sql_text(cus_name.Text);
-        if (!is_number(p[16].ToString())) p[16] = System.Data.SqlTypes.SqlInt32.Null;
+        p[22] = cus_name.Text;
+        if (!is_number(p[16].ToString())) p[16] = null;
 
         int n_sav = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
         {
             p[21] = Session["offer_tr_id"];
-            string q1 = string.Format(@"update bills2 set date_=date('{4}')
-,amount={1},discount_id={14},d_amount={15},tax_amount={13},cus_id={16},tran_status=2,bill_type={6},
-bill_no2='{3}',remarks='{2}',curr_id={17},br_id={18},cash_id=(select id from customers where name='{7}' and comp_id='{10}'),
-is_back={19},bill_no={20},user_id={10} ,param2='{22}'
-where id={21}", p);
-            string q0 = string.Format(@"delete from bill_transactions2 where bill_id={21}", p);
-            string q2 = "";
+            DB.fun.sql_p q1 = new DB.fun.sql_p(@"update bills2 set date_=date(?)
+,amount=?,discount_id=?,d_amount=?,tax_amount=?,cus_id=?,tran_status=2,bill_type=?,
+bill_no2=?,remarks=?,curr_id=?,br_id=?,cash_id=(select id from customers where name=? and comp_id=?),
+is_back=?,bill_no=?,user_id=? ,param2=?
+where id=?", p[4], p[1], p[14], p[15], p[13], p[16], p[6], p[3], p[2], p[17], p[18], p[7], p[10], p[19], p[20], p[10], p[22], p[21]);
+            DB.fun.sql_p q0 = new DB.fun.sql_p(@"delete from bill_transactions2 where bill_id=?", p[21]);
+            DB.fun.sql_p q2 = null;
             if (Session["tr_type"].ToString() == "2")
-                q2 = string.Format(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
+                q2 = new DB.fun.sql_p(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,cost_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
-select {21},item_id,item_type_id,
+select ?,item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
- from items_temp where session_id='{8}' and user_id='{9}' ", p);
+ from items_temp where session_id=? and user_id=? ", p[21], p[8], p[9]);
             else
-                q2 = string.Format(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
+                q2 = new DB.fun.sql_p(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
-select {21},item_id,item_type_id,
+select ?,item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
- from items_temp where session_id='{8}' and user_id='{9}' ", p);
-            n_sav = fn.ExecuteTransaction(new string[] { q1, q0, q2 });
+ from items_temp where session_id=? and user_id=? ", p[21], p[8], p[9]);
+            n_sav = fn.ExecuteTransaction(new object[] { q1, q0, q2 });
         }
         else
         {
             p[21] = fn.excute_query("select COALESCE(max(id),0) +1  from bills2 ");
-            string q1 = string.Format(@"insert into bills2(id,tr_type,date_,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,
+            DB.fun.sql_p q1 = new DB.fun.sql_p(@"insert into bills2(id,tr_type,date_,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,
 bill_type,bill_no2,remarks,curr_id,br_id,cash_id,is_back,bill_no,comp_id,user_id,param2)
-values({21},{12},date('{4}'),{1},{14},{15},{13}
-,{16},'2',{6},'{3}','{2}',{17},{18},(select id from customers where name='{7}' and comp_id='{10}')
-,{19},{20},{10},{11},'{22}')", p);
-            string q2 = "";
+values(?,?,date(?),?,?,?,?
+,?,'2',?,?,?,?,?,(select id from customers where name=? and comp_id=?)
+,?,?,?,?,?)", p[21], p[12], p[4], p[1], p[14], p[15], p[13], p[16], p[6], p[3], p[2], p[17], p[18], p[7], p[10], p[19], p[20], p[10], p[11], p[22]);
+            DB.fun.sql_p q2 = null;
             if (Session["tr_type"].ToString() == "2")
-                q2 = string.Format(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
+                q2 = new DB.fun.sql_p(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,cost_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
-select {21},item_id,item_type_id,
+select ?,item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
- from items_temp where session_id='{8}' and user_id='{9}' ", p);
+ from items_temp where session_id=? and user_id=? ", p[21], p[8], p[9]);
             else
-                q2 = string.Format(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
+                q2 = new DB.fun.sql_p(@"insert into bill_transactions2(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
-select {21},item_id,item_type_id,
+select ?,item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
- from items_temp where session_id='{8}' and user_id='{9}' ", p);
-            n_sav = fn.ExecuteTransaction(new string[] { q1, q2 });
+ from items_temp where session_id=? and user_id=? ", p[21], p[8], p[9]);
+            n_sav = fn.ExecuteTransaction(new object[] { q1, q2 });
 
 
         }
@@ -472,6 +446,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         if (!fn.check_lisence())
         { ASPxWebControl.RedirectOnCallback("/pages/contact_us.aspx"); return; }
         if (ASPxGridView1.VisibleRowCount == 0) return;
+        if (!pageDelete) return;
 
 
         object[] p = new object[11];
@@ -486,14 +461,14 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         p[8] = Session["session_id"];
         p[9] = user_id;
         p[10] = comp_id;
-        string q0 = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
-", p);
-        string q1 = string.Format(@"delete from bills2 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", p);
+        DB.fun.sql_p q0 = new DB.fun.sql_p(@"delete from bill_transactions2 
+where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", p[0], p[10], p[6], p[9]);
+        DB.fun.sql_p q1 = new DB.fun.sql_p(@"delete from bills2 
+where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
+", p[0], p[10], p[6], p[9]);
 
-        int n_sav = fn.ExecuteTransaction(new string[] { q0, q1 });
+        int n_sav = fn.ExecuteTransaction(new object[] { q0, q1 });
         if (n_sav > 0)
         {
             tr_id.Text = "";

@@ -10,6 +10,7 @@ public partial class userControls_offer_list : ControlBase
     protected void Page_Load(object sender, EventArgs e)
     {
         reset_sessions_info();
+        VerifyPermission(13);
         if (!IsPostBack)
         {
             reset_sessions_info();
@@ -47,12 +48,14 @@ public partial class userControls_offer_list : ControlBase
                 Response.Redirect("add_offer.aspx");
                 break;
             case "Edit":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
 
                 Session["tr_type"] = 8;
                 Response.Redirect("add_offer.aspx");
                 break;
             case "Print":
+                if (ASPxGridView1.FocusedRowIndex < 0) break;
                 Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_offer.aspx";
@@ -63,6 +66,7 @@ public partial class userControls_offer_list : ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
+            if (ASPxGridView1.FocusedRowIndex < 0) return;
             Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
 
             Session["tr_type"] = 8;
@@ -74,10 +78,11 @@ public partial class userControls_offer_list : ControlBase
 
     protected void ASPxGridView1_RowDeleting(object sender, ASPxDataDeletingEventArgs e)
     {
+        if (!pageDelete) { e.Cancel = true; return; }
         DB.fun db = define_db();
 
         string sql2 = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
+where bill_id in (select id from bills2 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ", e.Keys["id"], 0, 0, 0, 0, 0, 8, "", 0, Session["user_id"], Session["comp_id"]);
 
         string sql = string.Format(@"delete from bills2 
