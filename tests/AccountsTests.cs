@@ -244,4 +244,22 @@ public class AccountsTests
         }
         finally { DeleteAccounts(SampleWhere); Db.Exec("delete from account_tree where id=4299"); }
     }
+
+    [Fact]
+    public void ExcelImportTakesASheetWithAColumnAfterTheAddress()
+    {
+        var site = Login();
+        string name = Unique("حساب بملاحظة");
+        try
+        {
+            var page = site.Upload(site.Get("pages/excel_import_account.aspx"), "ASPxUploadControl2", "accounts.xlsx", ItemsTests.Workbook(
+                new object[] { "اسم الحساب", "الحساب الرئيسي", "الهاتف", "رصيد مدين", "رصيد دائن", "العنوان", "ملاحظات" },
+                new object[] { name, 123, "0500000003", 0, 0, "مكة", "عميل جديد" }));
+            page.AssertNoError();
+            page = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1");
+            Assert.Equal("/pages/add_account_tree.aspx", page.Uri.AbsolutePath);
+            Assert.Equal(1L, Db.Scalar($"select count(*) from customers where name='{name}' and comp_id=1 and acc_p_id=123 and address='مكة'"));
+        }
+        finally { DeleteAccounts($"name='{name}'"); }
+    }
 }

@@ -354,6 +354,18 @@ public class BillsTests
         Assert.DoesNotContain($"data-key=\"{credit}\"", list.Html);
     }
 
+    [Fact]
+    public void BillsListOpenedWithoutTypeKeepsTheLinesOfABillItDoesNotDelete()
+    {
+        var site = SignedIn();
+        int bill = NewBill(1, 1, NewItem("بلا نوع " + Tag), 1, 5);
+        var list = site.Get("pages/report_bills.aspx");   // lists the sales, but its delete asks for type 0
+        string g = Grid(list), vi = Regex.Match(list.Html, $"data-vi=\"(\\d+)\" data-key=\"{bill}\"").Groups[1].Value;
+        site.PostBack(list, g, "DELETEROW|" + vi, new Dictionary<string, string> { [g] = vi }).AssertNoError();
+        Assert.Equal(1L, Db.Scalar($"select count(*) from bills where id={bill}"));
+        Assert.Equal(1L, Db.Scalar($"select count(*) from bill_transactions where bill_id={bill}"));
+    }
+
     static Page Print(Site site, int bill)
     {
         var list = site.Get("pages/report_bills.aspx?t=1");

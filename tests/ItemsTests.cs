@@ -239,7 +239,7 @@ public class ItemsTests
     }
 
     // A one-sheet workbook (inline strings, numbers as numbers), as a user would fill the sample.
-    static byte[] Workbook(params object[][] rows)
+    internal static byte[] Workbook(params object[][] rows)
     {
         const string ns = "http://schemas.openxmlformats.org/";
         var sheet = new StringBuilder();
@@ -330,5 +330,17 @@ public class ItemsTests
         foreach (var message in new[] { "اسم الصنف مطلوب", "الباركود مكرر", "الصنف موجود مسبقا", "الصنف مكرر في الملف", "الكمية غير صحيحة" })
             Assert.Contains(message, page.Text());
         Assert.Equal(0L, Db.Scalar($"select count(*) from items where name in ('سليم {Tag}', 'جديد {Tag}', 'كمية {Tag}', 'مزدوج {Tag}')"));
+    }
+
+    [Fact]
+    public void ExcelImportTakesASheetWithColumnsAfterTheRemarks()
+    {
+        var site = SignedIn();
+        var page = Import(site, Workbook(
+            new object[] { "الاسم", "الباركود", "الكمية", "التكلفة", "الوحدة", "النوع", "السعر", "ملاحظات", "المورد", "المخزن" },
+            new object[] { "عريض " + Tag, "", 4, 1.5, "", "", 0, "ملاحظة", "مورد", "رئيسي" }));
+        page.AssertNoError();
+        Assert.EndsWith("/pages/items.aspx", page.Uri.AbsolutePath);
+        Assert.Equal(1L, Db.Scalar($"select count(*) from items where name='عريض {Tag}' and o_qty=4 and o_cost=1.5 and remarks='ملاحظة'"));
     }
 }

@@ -930,17 +930,17 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         param[8] = Session["session_id"];
         param[9] = user_id;
         param[10] = comp_id;
-        string str_d = string.Format
+        DB.fun.sql_p str_d = new DB.fun.sql_p
                 (@"delete from bill_transactions 
-where bill_id={0}
-", param);
+where bill_id in (select id from bills where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", param[0], param[10], param[6], param[9]);
 
-        string str_dd = string.Format
+        DB.fun.sql_p str_dd = new DB.fun.sql_p
                 (@"delete from bills 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", param);
+where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
+", param[0], param[10], param[6], param[9]);
 
-        int rows = db.ExecuteTransaction(new string[] { str_d, str_dd });
+        int rows = db.ExecuteTransaction(new object[] { str_d, str_dd });
 
         if (rows > 0)
         {
@@ -987,6 +987,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             Session["qr_code"] = MapPath("~/UploadFiles/" + tr_id.Text + "_" + Session["tr_type"] + "_" + "bill.png");
             System.Drawing.Bitmap qrBitmapSmall = new System.Drawing.Bitmap(qrBitmap, new System.Drawing.Size(qrBitmap.Width / 2, qrBitmap.Height / 2));
             qrBitmapSmall.Save(Session["qr_code"].ToString());
+            qrBitmapSmall.Dispose(); qrBitmap.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
         }
         else
             Session["qr_code"] = null;
@@ -1039,6 +1040,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             Session["qr_code"] = MapPath("~/UploadFiles/" + tr_id.Text + "_" + Session["tr_type"]  + "_" + "bill.png");
             System.Drawing.Bitmap qrBitmapSmall = new System.Drawing.Bitmap(qrBitmap, new System.Drawing.Size(qrBitmap.Width / 2, qrBitmap.Height / 2));
             qrBitmapSmall.Save(Session["qr_code"].ToString());
+            qrBitmapSmall.Dispose(); qrBitmap.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
         }
         else
             Session["qr_code"] = null;

@@ -126,16 +126,17 @@ public partial class userControls_bills_list : mohaseb.ControlBase
             case "New":
                 {
                     Session["bill_tr_id"] = "";
-                    Response.Redirect("add_bill.aspx?t="+Request.QueryString["t"].ToString());
+                    Response.Redirect("add_bill.aspx?t="+(Request.QueryString["t"] ?? "1"));
                     break;
                 }
             case "Edit":
                 {
                   
+                        if (ASPxGridView1.FocusedRowIndex < 0) break;
                         Session["bill_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
                  
-                        Session["tr_type"] = Request.QueryString["t"].ToString();
-                        Response.Redirect("add_bill.aspx?t=" + Request.QueryString["t"].ToString());
+                        Session["tr_type"] = Request.QueryString["t"] ?? "1";
+                        Response.Redirect("add_bill.aspx?t=" + (Request.QueryString["t"] ?? "1"));
 
                
                     break;
@@ -145,8 +146,9 @@ public partial class userControls_bills_list : mohaseb.ControlBase
                 {
                    
 
+                      if (ASPxGridView1.FocusedRowIndex < 0) break;
                       Session["p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
-                      Session["tr_type"] = Request.QueryString["t"].ToString();
+                      Session["tr_type"] = Request.QueryString["t"] ?? "1";
                       if (get_sys_conf("18") == "1")
                       {
                           DB.fun fn = define_db();
@@ -163,6 +165,7 @@ public partial class userControls_bills_list : mohaseb.ControlBase
                           Session["qr_code"] = MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_bill.png");
                           var bmp = new Bitmap(qrCodeImage, new Size(qrCodeImage.Width / 2, qrCodeImage.Height / 2));
                           bmp.Save(Session["qr_code"].ToString());
+                          bmp.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
 
 
                       }
@@ -221,8 +224,8 @@ public partial class userControls_bills_list : mohaseb.ControlBase
             if (e.Parameters == "1")
             {
                 Session["bill_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
-                Session["tr_type"] = Request.QueryString["t"].ToString();
-                DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_bill.aspx?t=" + Request.QueryString["t"].ToString());
+                Session["tr_type"] = Request.QueryString["t"] ?? "1";
+                DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_bill.aspx?t=" + (Request.QueryString["t"] ?? "1"));
             }
         }
     }
@@ -239,7 +242,7 @@ public partial class userControls_bills_list : mohaseb.ControlBase
         args[10] = Session["comp_id"];
         var ss = new[]{
         string.Format(@"delete from bill_transactions 
-where bill_id={0}
+where bill_id in (select id from bills where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ",args),
         string.Format(@"delete from bills 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})

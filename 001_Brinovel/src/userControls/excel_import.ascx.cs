@@ -70,7 +70,10 @@ public partial class userControls_excel_import : ControlBase
 
         if (excelApp != null)
         {
-            Microsoft.Office.Interop.Excel.Workbook excelWorkbook = excelApp.Workbooks.Open(file_name,
+            Microsoft.Office.Interop.Excel.Workbook excelWorkbook = null;
+            try
+            {
+            excelWorkbook = excelApp.Workbooks.Open(file_name,
                 0, true, 5, "", "", true,
                 Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
 
@@ -88,7 +91,7 @@ public partial class userControls_excel_import : ControlBase
                 field_arr[2] = "0";
                 field_arr[3] = "0";
                 field_arr[8] = user_id;
-                for (int j = 1; j <= colCount; j++)
+                for (int j = 1; j <= colCount && j < field_arr.Length; j++)
                 {
                     Microsoft.Office.Interop.Excel.Range cellValue = (excelSheet.Cells[i, j] as Microsoft.Office.Interop.Excel.Range);
 
@@ -102,8 +105,12 @@ public partial class userControls_excel_import : ControlBase
 
                 db.excute_query_update_del(sql);
             }
-            excelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
+            }
+            finally
+            {
+            if (excelWorkbook != null) excelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
             excelApp.Quit();
+            }
         }
     }
 

@@ -59,7 +59,10 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         Application excelApp = new Application();
         if (excelApp != null)
         {
-            Workbook excelWorkbook = excelApp.Workbooks.Open(file_name,0,true,5,"","",true,Microsoft.Office.Interop.Excel.XlPlatform.xlWindows,
+            Workbook excelWorkbook = null;
+            try
+            {
+            excelWorkbook = excelApp.Workbooks.Open(file_name,0,true,5,"","",true,Microsoft.Office.Interop.Excel.XlPlatform.xlWindows,
                  "\t",false,false,0,true,1,0);
 
             Worksheet excelWorksheet = (Worksheet)excelWorkbook.Sheets[1];
@@ -76,7 +79,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
               values[3] = "0";//balance
               values[4] = "0";//open_balance
               values[6] = user_id;
-                          for (int j = 1; j <= colCount; j++)
+                          for (int j = 1; j <= colCount && j < values.Length; j++)
                           {
                               Range cell = excelWorksheet.Cells[i, j] as Range;
                               string tmp=(cell.get_Value(Type.Missing) == null) ? "" : cell.get_Value(Type.Missing).ToString().Trim() as string;
@@ -86,8 +89,12 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
                           '{1}','{2}','{3}','{4}','{5}',{6})", values);
                           fun_db.excute_query_update_del(query);
           }
-            excelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
+            }
+            finally
+            {
+            if (excelWorkbook != null) excelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
             excelApp.Quit();
+            }
         }
     }
     protected void ASPxGridView1_CustomCallback(object sender, DevExpress.Web.ASPxGridViewCustomCallbackEventArgs e)

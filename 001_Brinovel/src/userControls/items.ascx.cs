@@ -215,8 +215,8 @@ public partial class userControls_items : mohaseb.ControlBase
         vals[1] = e.NewValues["unit_id"];
         vals[2] = e.NewValues["u_val"];
         DB.fun db = define_db();
-        string qq = string.Format(@"insert into unit_item(item_id,unit_id,u_val) values({0},{1},abs({2}))", vals);
-        db.excute_query_update_del(qq);
+        string qq = @"insert into unit_item(item_id,unit_id,u_val) values(?,?,abs(?::numeric))";
+        db.excute_query_update_del(qq, vals[0], vals[1], vals[2]);
         ASPxGridView4.JSProperties["cpUpdate"] = true;
         e.Cancel = true;
     }
@@ -228,8 +228,8 @@ public partial class userControls_items : mohaseb.ControlBase
         vals[2] = e.NewValues["u_val"];
         vals[3] = e.Keys["id"];
         DB.fun db = define_db();
-        string qq = string.Format(@"update unit_item set item_id={0},unit_id={1},u_val=abs({2}) where id={3} ", vals);
-        db.excute_query_update_del(qq);
+        string qq = @"update unit_item set item_id=?,unit_id=?,u_val=abs(?::numeric) where id=? ";
+        db.excute_query_update_del(qq, vals[0], vals[1], vals[2], vals[3]);
         ASPxGridView4.JSProperties["cpUpdate"] = true;
         e.Cancel = true;
     }
@@ -287,9 +287,9 @@ public partial class userControls_items : mohaseb.ControlBase
         {
             if (e.NewValues["unit_item_id"] != null && e.NewValues["unit_item_val"] != null && e.NewValues["unit_item_val"].ToString() != "0" && !object.Equals(e.NewValues["unit_item_id"], e.NewValues["unit_id"]))
             {
-                qq = string.Format(@"insert into unit_item(item_id,unit_id,u_val)
-values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs(1/{12}::numeric))", vals);
-                db.excute_query_update_del(qq);
+                qq = @"insert into unit_item(item_id,unit_id,u_val)
+values((select id from items where name=? and comp_id=?),?,abs(1/?::numeric))";
+                db.excute_query_update_del(qq, e.NewValues["name"], vals[10], vals[11], vals[12]);
             }
             e.Cancel = true;
             ASPxGridView1.CancelEdit();
@@ -342,9 +342,9 @@ values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs(1/{
         {
             if (e.NewValues["unit_item_id"] != null && e.NewValues["unit_item_val"] != null && e.NewValues["unit_item_val"].ToString() != "0" && e.Keys["unit_item_id_no"] != null && !object.Equals(e.NewValues["unit_item_id"], e.NewValues["unit_id"]))
             {
-                qq = string.Format(@"update unit_item set unit_id='{11}',u_val=case when round(1/u_val,6)={12} then u_val else abs(1/{12}::numeric) end 
-where id='{14}'", vals);
-                db.excute_query_update_del(qq);
+                qq = @"update unit_item set unit_id=?,u_val=case when round(1/u_val,6)=? then u_val else abs(1/?::numeric) end 
+where id=?";
+                db.excute_query_update_del(qq, vals[11], vals[12], vals[12], vals[14]);
             }
             e.Cancel = true;
             ASPxGridView1.CancelEdit();
