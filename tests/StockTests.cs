@@ -301,4 +301,53 @@ public class StockTests
         Assert.Equal(name, Field(page, "add_item$acc_name_add"));
     }
 
+    // A user who is not the admin deletes from the lists an adjustment and a count that the admin wrote:
+    // the delete is refused, and the documents keep their lines.
+    [Fact]
+    public void ARefusedDeleteFromTheListsKeepsTheLines()
+    {
+        Db.WaitForSchema();
+        string clerk = "clerk" + Tag;
+        int role = Id($"insert into roles(name) values('{clerk}') returning id");
+        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege");
+        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{clerk}','pw','{clerk}',1,1,{role})");
+        try
+        {
+            var site = new Site();
+            site.Login(clerk, "pw");
+            int item = NewItem("حذف مرفوض");
+            foreach (var (list, trType, extra) in new[] { ("report_adj", 4, "adj_id,r_user_id=1,1"), ("report_inv", 7, "r_user_id=1") })
+            {
+                int id = NewDoc(trType, item, 1, extra: extra);
+                var page = site.Get($"pages/{list}.aspx");
+                string g = Grid(page), vi = Regex.Match(page.Html, $"data-vi=\"(\\d+)\" data-key=\"{id}\"").Groups[1].Value;
+                site.PostBack(page, g, "DELETEROW|" + vi, new Dictionary<string, string> { [g] = vi }).AssertNoError();
+                Assert.Equal(1L, Db.Scalar($"select count(*) from {(trType == 7 ? "bills2" : "bills")} where id={id}"));
+                Assert.Equal(1L, Db.Scalar($"select count(*) from {(trType == 7 ? "bill_transactions2" : "bill_transactions")} where bill_id={id}"));
+            }
+        }
+        finally
+        {
+            Db.Exec($"delete from users where username='{clerk}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
+        }
+    }
+
+    // Printing a voucher or a journal entry from its list clears its number: opening the print page again prints nothing.
+    [Fact]
+    public void PrintingAVoucherOrAJournalClearsItsNumber()
+    {
+        var site = SignedIn();
+        foreach (var (list, print, billId) in new[] { ("report_docs", "print_doc", -3), ("report_daily", "print_daily", -2) })
+        {
+            string note = $"طباعة {Tag} {billId}";
+            Db.Exec($@"insert into transactions(p_id,p_amount,p_ref_no,p_remarks,cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,user_id,r_user_id,comp_id)
+                select coalesce(max(p_id),0)+1,5,1,'{note}',-3,5,1,0,0,{billId},5,-3,'2024-01-13','2024-01-13',1,1,1 from transactions");
+            var page = site.Get($"pages/{list}.aspx");
+            string g = Grid(page), vi = page.Document.QuerySelectorAll("tr[data-vi]").First(r => r.TextContent.Contains(note)).GetAttribute("data-vi");
+            Assert.Contains($"\"cp_redirect_url\":\"{print}.aspx\"", site.PostBack(page, g, "TOOLBAR|Print", new Dictionary<string, string> { [g] = vi }).Html);
+            Assert.Equal("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
+            Assert.NotEqual("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
+        }
+    }
+
 }

@@ -71,7 +71,7 @@ public partial class userControls_account_print : mohaseb.ControlBase
     }
     protected void Page_Unload(object sender, EventArgs e)
     {
-
+        rprt.Close();
     }
 
 }

@@ -65,6 +65,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
                 Response.Redirect("add_adj.aspx");
                 break;
             case "Edit":                
+                   if (ASPxGridView1.FocusedRowIndex < 0) break;
                    Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
 
                     Session["tr_type"] = 4;
@@ -74,6 +75,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
                 break;
             case "Print":
 
+                 if (ASPxGridView1.FocusedRowIndex < 0) break;
                  Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_adj.aspx";
@@ -106,7 +108,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
 
         string sqlDeleting_tr = string.Format(
         @"delete from bill_transactions 
-where bill_id={0}
+where bill_id in (select id from bills where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ", e.Keys["id"], "", "", "", 
                                             "", "", 4, 0, 0, Session["user_id"],Session["comp_id"]);
 

@@ -58,6 +58,10 @@ public partial class userControls_adj_print : mohaseb.ControlBase
 
         rprt.Close();
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        rprt.Close();
+    }
 
 
 

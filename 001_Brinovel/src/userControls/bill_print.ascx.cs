@@ -89,6 +89,6 @@ public partial class userControls_bill_print : mohaseb.ControlBase
     }
     protected void Page_Unload(object sender, EventArgs e)
     {
-
+        rprt.Close();
     }
 }

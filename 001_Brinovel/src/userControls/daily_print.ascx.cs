@@ -51,12 +51,16 @@ public partial class userControls_daily_print : mohaseb.ControlBase
 
         CrystalReportViewer1.ReuseParameterValuesOnRefresh = false;
 
+        Session["daily_p_tr_id"] = null;
         rprt.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, this.Response, false, "");
 
         CrystalReportViewer1.Visible = true;
 
-        Session["daily_p_tr_id"] = null;
 
+        rprt.Close();
+    }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
         rprt.Close();
     }
 

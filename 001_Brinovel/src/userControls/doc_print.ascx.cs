@@ -52,14 +52,18 @@ public partial class userControls_doc_print : mohaseb.ControlBase
 
         CrystalReportViewer1.ReuseParameterValuesOnRefresh = false;
 
+        Session["doc_p_tr_id"] = null;
         rprt.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, this.Response, false, "");
 
         CrystalReportViewer1.Visible = true;
 
-        Session["doc_p_tr_id"] = null;
 
 
 
+        rprt.Close();
+    }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
         rprt.Close();
     }
 

@@ -138,8 +138,8 @@ using System.Data;
             };
 
 
-            string query = string.Format("insert into items_temp(item_id,item_type_id,qty,qty_t,curr_id,remark,unit_id,u_val,\r\nbase_unit,qty_pr,\r\nuser_id,session_id)\r\n            values('{0}',(select item_type_id from items where id='{0}'),'{2}','{2}'\r\n\r\n,'{12}','{4}',(select id from units where name='{1}')\r\n            ,(select u_val from unit_item where item_id='{0}' and unit_id=(select id from units where name='{1}')),\r\n(select unit_id from items where id={0}),{2},\r\n{10},'{11}')", p);
-            int count_r = db.excute_query_update_del(query);
+            string query = "insert into items_temp(item_id,item_type_id,qty,qty_t,curr_id,remark,unit_id,u_val,\r\nbase_unit,qty_pr,\r\nuser_id,session_id)\r\n            values(?,(select item_type_id from items where id=?),?,?\r\n\r\n,?,?,(select id from units where name=?)\r\n            ,(select u_val from unit_item where item_id=? and unit_id=(select id from units where name=?)),\r\n(select unit_id from items where id=?),?,\r\n?,?)";
+            int count_r = db.excute_query_update_del(query, p[0], p[0], p[2], p[2], p[12], p[4], p[1], p[0], p[1], p[0], p[2], p[10], p[11]);
             if (count_r > 0)
                 refresh_gv();
             return count_r;
@@ -171,9 +171,9 @@ using System.Data;
             };
 
 
-            string query = string.Format("update items_temp set item_id='{0}',\r\nitem_type_id=(select item_type_id from items where id='{0}'),\r\nunit_id=(select id from units where name='{1}'),qty={2},qty_t={2},qty_pr={2},\r\n\r\nremark='{4}',\r\nu_val=(select u_val from unit_item where item_id={0} \r\nand unit_id=(select id from units where name='{1}')\r\n)\r\n,curr_id={12}\r\n\r\n,user_id='{10}',session_id='{11}'\r\n\r\nwhere no_='{16}' and session_id='{11}' and user_id={10};", p);
+            string query = "update items_temp set item_id=?,\r\nitem_type_id=(select item_type_id from items where id=?),\r\nunit_id=(select id from units where name=?),qty=?,qty_t=?,qty_pr=?,\r\n\r\nremark=?,\r\nu_val=(select u_val from unit_item where item_id=? \r\nand unit_id=(select id from units where name=?)\r\n)\r\n,curr_id=?\r\n\r\n,user_id=?,session_id=?\r\n\r\nwhere no_=? and session_id=? and user_id=?;";
 
-            int count_r = db.excute_query_update_del(query);
+            int count_r = db.excute_query_update_del(query, p[0], p[0], p[1], p[2], p[2], p[2], p[4], p[0], p[1], p[12], p[10], p[11], p[16], p[11], p[10]);
             if (count_r > 0) refresh_gv();
             return count_r;
         }
@@ -313,10 +313,10 @@ using System.Data;
                 int tr_id_ = db.bill_tr_id;
            
                 int temp_tr_id=db.get_bill_tr_id((int)mohaseb.global.Bill_type.inv_adj_bill, 0, br_name.Value.ToString());
-                query = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + tr_id_ + "," + (int)mohaseb.global.Bill_type.inv_adj_bill + ",'" + this.date_.Text + "',(select sum(diff_qty*item_cost) from inv_check_v_"+  br_name.Value.ToString()+" where  round(diff_qty::numeric, 7) "+ cond+" and br_id = '" + br_name.Value.ToString()+"'),"+ br_name.Value.ToString() +","+ adj_id+" ,"+2+",0,'"+ temp_tr_id+"','ترحيل فوارق الجرد',0,0 ,'"+ Session["comp_id"].ToString()+"')";
+                query = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + tr_id_ + "," + (int)mohaseb.global.Bill_type.inv_adj_bill + ",?,(select sum(diff_qty*item_cost) from inv_check_v_"+  br_name.Value.ToString()+" where  round(diff_qty::numeric, 7) "+ cond+" and br_id = '" + br_name.Value.ToString()+"'),"+ br_name.Value.ToString() +","+ adj_id+" ,"+2+",0,'"+ temp_tr_id+"','ترحيل فوارق الجرد',0,0 ,?)";
                 query2 = "insert into bill_transactions(bill_id, item_id, item_type_id, qty, qty_t, cost_price, curr_id, remark,unit_id,u_val,base_unit,qty_pr)\r\n  select " + tr_id_ + ",b.item_id ,(select c.item_type_id from items c where c.id = b.item_id) ,round(abs(b.diff_qty)::numeric,7) ,round(abs(b.diff_qty)::numeric,7),b.item_cost ,0,'',(select c.unit_id from items c where  c.id = b.item_id),(select c.u_val from items c where c.id = b.item_id),(select id from units where name=b.unit_item),round(abs(b.diff_qty)::numeric, 7)  from inv_check_v_" + br_name.Value.ToString() + " b  where round(b.diff_qty::numeric,7) " + cond + " and br_id='" + br_name.Value.ToString() + "'";
 
-                    result = db.ExecuteTransaction(new string[] { query, query2 });
+                    result = db.ExecuteTransaction(new object[] { new DB.fun.sql_p(query, this.date_.Text, Session["comp_id"]), query2 });
             }
             return result;
         }
@@ -348,9 +348,9 @@ using System.Data;
             };
             p[0] = tr_id.Text;
 
-            string bill_tran_query = string.Format("delete from bill_transactions2 \r\nwhere bill_id={0}\r\n", p);
-            string bill_trs_query = string.Format("delete from bills2 \r\nwhere id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})\r\n", p);
-            int result = db.ExecuteTransaction(new string[] { bill_tran_query, bill_trs_query });
+            string bill_tran_query = "delete from bill_transactions2 \r\nwhere bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))\r\n";
+            string bill_trs_query = "delete from bills2 \r\nwhere id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)\r\n";
+            int result = db.ExecuteTransaction(new object[] { new DB.fun.sql_p(bill_tran_query, p[0], p[10], p[6], p[9]), new DB.fun.sql_p(bill_trs_query, p[0], p[10], p[6], p[9]) });
             if (result > 0)
             {
 

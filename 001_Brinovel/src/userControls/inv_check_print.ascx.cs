@@ -66,5 +66,9 @@ public partial class userControls_inv_check_print : mohaseb.ControlBase
 
         rprt.Close();
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        rprt.Close();
+    }
 
 }

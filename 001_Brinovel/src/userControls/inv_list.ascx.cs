@@ -121,7 +121,7 @@ public partial class userControls_inv_list : mohaseb.ControlBase
         args[10] = Session["comp_id"];
         var ss = new[]{
         string.Format(@"delete from bill_transactions2 
-where bill_id={0}
+where bill_id in (select id from bills2 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ",args),
         string.Format(@"delete from bills2 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})

@@ -58,4 +58,8 @@ public partial class userControls_inv_print : mohaseb.ControlBase
 
         rprt.Close();
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        rprt.Close();
+    }
 }

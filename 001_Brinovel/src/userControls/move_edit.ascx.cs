@@ -457,11 +457,11 @@ where no_='{16}' and session_id='{11}' and user_id={10};"
         object[] val = {
                 tr_id.Text
                 ,GetTotalSummaryValue1()
-                , sql_text(remarks.Text)
+                , remarks.Text
     			,doc_ref_no.Text
     			,date_.Text
                 ,0 
-    			,to_br_name.Value
+    			,Convert.ToString(to_br_name.Value)
                 ,"0"
                 ,Session["session_id"]
                 ,user_id
@@ -473,7 +473,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};"
                 ,0
                 ,0
                 ,0 //17 curr_id
-                ,br_name.Value //18 br id
+                ,Convert.ToString(br_name.Value) //18 br id
                 ,0
                 ,0 // 20 bill_no
                 ,Session["move_tr_id"]//21
@@ -482,27 +482,26 @@ where no_='{16}' and session_id='{11}' and user_id={10};"
         if ( hf_opt.Get("cbVal").ToString() == "2" && Session["move_tr_id"] != null && Session["move_tr_id"].ToString() != "")
         {
 
-            string str = string.Format(@"update bills set date_=date('{4}')
-,amount={1},cus_id=0,tran_status=2,to_br_id={6},
-bill_no2='{3}',remarks='{2}',curr_id={17},br_id={18},
-bill_no={20} ,user_id={11}
-where id={21}", val);
+            string str = @"update bills set date_=date(?)
+,amount=?,cus_id=0,tran_status=2,to_br_id=?,
+bill_no2=?,remarks=?,curr_id=?,br_id=?,
+bill_no=? ,user_id=?
+where id=?";
 
          
             string str_remove =
-                       string.Format(
-                           "delete from bill_transactions where bill_id={21}"
-                           , val);
+                           "delete from bill_transactions where bill_id=?";
 
             string str2_2 = "";
             if (Session["tr_type"].ToString() == "3")
-            str2_2 = string.Format(@"insert into bill_transactions(bill_id,item_id,item_type_id,
+            str2_2 = @"insert into bill_transactions(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,cost_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
-select {21},item_id,item_type_id,
+select ?,item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
- from items_temp where session_id='{8}' and user_id='{9}' ", val);
+ from items_temp where session_id=? and user_id=? ";
           
-            result = db.ExecuteTransaction(new string[] { str, str_remove, str2_2});
+            result = db.ExecuteTransaction(new object[] { new DB.fun.sql_p(str, val[4], val[1], val[6], val[3], val[2], val[17], val[18], val[20], val[11], val[21]),
+                new DB.fun.sql_p(str_remove, val[21]), new DB.fun.sql_p(str2_2, val[21], val[8], val[9]) });
 
 
         }
@@ -510,11 +509,11 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         {
             val[21] =  db.excute_query(  "select COALESCE(max(id),0) +1  from bills ");
               
-            string str = string.Format(@"insert into bills(id,tr_type,date_,amount,tran_status,
+            string str = @"insert into bills(id,tr_type,date_,amount,tran_status,
 to_br_id,bill_type,bill_no2,remarks,curr_id,br_id,bill_no,comp_id,user_id) 
-values({21},{12},date('{4}'),{1}
-,'2',{6},0,'{3}','{2}',{17},{18},
-{20},{10},{11})", val);
+values(?,?,date(?),?
+,'2',?,0,?,?,?,?,
+?,?,?)";
           
             string str2_2 = "";
             if (Session["tr_type"].ToString() == "3")
@@ -524,7 +523,7 @@ select {21},item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val
  from items_temp where session_id='{8}' and user_id='{9}' ", val);
        
-            result = db.ExecuteTransaction(new string[] { str, str2_2 });
+            result = db.ExecuteTransaction(new object[] { new DB.fun.sql_p(str, val[21], val[12], val[4], val[1], val[6], val[3], val[2], val[17], val[18], val[20], val[10], val[11]), str2_2 });
 
 
 
@@ -573,17 +572,16 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
       };
 
         string str =
-                    string.Format(
                         @"delete from bill_transactions 
-where bill_id={0}
-", val);
+where bill_id in (select id from bills where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+";
 
-        string str_head = string.Format(@"delete from bills 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", val);
+        string str_head = @"delete from bills 
+where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
+";
 
         int result =
-            db.ExecuteTransaction(new string[] { str, str_head });
+            db.ExecuteTransaction(new object[] { new DB.fun.sql_p(str, val[0], val[10], val[6], val[9]), new DB.fun.sql_p(str_head, val[0], val[10], val[6], val[9]) });
 
         if (result > 0)
         {

@@ -57,6 +57,10 @@ public partial class userControls_move_print : mohaseb.ControlBase
 
         rprt.Close();
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        rprt.Close();
+    }
 
 
 
