@@ -337,17 +337,21 @@ public class StockTests
     public void PrintingAVoucherOrAJournalClearsItsNumber()
     {
         var site = SignedIn();
-        foreach (var (list, print, billId) in new[] { ("report_docs", "print_doc", -3), ("report_daily", "print_daily", -2) })
+        try
         {
-            string note = $"طباعة {Tag} {billId}";
-            Db.Exec($@"insert into transactions(p_id,p_amount,p_ref_no,p_remarks,cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,user_id,r_user_id,comp_id)
-                select coalesce(max(p_id),0)+1,5,1,'{note}',-3,5,1,0,0,{billId},5,-3,'2024-01-13','2024-01-13',1,1,1 from transactions");
-            var page = site.Get($"pages/{list}.aspx");
-            string g = Grid(page), vi = page.Document.QuerySelectorAll("tr[data-vi]").First(r => r.TextContent.Contains(note)).GetAttribute("data-vi");
-            Assert.Contains($"\"cp_redirect_url\":\"{print}.aspx\"", site.PostBack(page, g, "TOOLBAR|Print", new Dictionary<string, string> { [g] = vi }).Html);
-            Assert.Equal("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
-            Assert.NotEqual("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
+            foreach (var (list, print, billId) in new[] { ("report_docs", "print_doc", -3), ("report_daily", "print_daily", -2) })
+            {
+                string note = $"طباعة {Tag} {billId}";
+                Db.Exec($@"insert into transactions(p_id,p_amount,p_ref_no,p_remarks,cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,user_id,r_user_id,comp_id)
+                    select coalesce(max(p_id),0)+1,5,1,'{note}',-3,5,1,0,0,{billId},5,-3,'2024-01-13','2024-01-13',1,1,1 from transactions");
+                var page = site.Get($"pages/{list}.aspx");
+                string g = Grid(page), vi = page.Document.QuerySelectorAll("tr[data-vi]").First(r => r.TextContent.Contains(note)).GetAttribute("data-vi");
+                Assert.Contains($"\"cp_redirect_url\":\"{print}.aspx\"", site.PostBack(page, g, "TOOLBAR|Print", new Dictionary<string, string> { [g] = vi }).Html);
+                Assert.Equal("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
+                Assert.NotEqual("application/pdf", site.Get($"pages/{print}.aspx").ContentType);
+            }
         }
+        finally { Db.Exec($"delete from transactions where p_remarks like 'طباعة {Tag} %'"); }
     }
 
 }
