@@ -805,7 +805,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", param);
         param[20] = (chk_is_back.Checked && Session["b_tr_id"] != null && Session["b_tr_id"].ToString().Length>0) ? Session["b_tr_id"]:"0";
         param[22] = sql_text(cus_name.Text);
 
-        if (!is_number(param[16].ToString()) && ASPxRadioButtonList2.Value.ToString()!="2")
+        if (!is_number(Convert.ToString(param[16])) && ASPxRadioButtonList2.Value.ToString()!="2")
         {
             param[16] = SqlInt32.Null;
         }

@@ -378,7 +378,7 @@ where no_=? and session_id=? and user_id=?;";
         p[19] = 0;
         p[20] = "0";
         p[22] = cus_name.Text;
-        if (!is_number(p[16].ToString())) p[16] = null;
+        if (!is_number(Convert.ToString(p[16]))) p[16] = null;
 
         int n_sav = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
