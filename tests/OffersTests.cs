@@ -189,9 +189,7 @@ public class OffersTests
         Db.WaitForSchema();
         int offer = NewOffer(NewItem("صلاحية " + Tag), 1, 5);
         string user = "t9_" + Tag;
-        int role = Id($"insert into roles(name) values('{user}') returning id");
-        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id=13 and priv_id<>4");
-        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',1,1,{role})");
+        int role = Db.User(user, "page_id=13 and priv_id<>4");
         try
         {
             var site = new Site();
@@ -203,10 +201,7 @@ public class OffersTests
             Assert.Equal(1L, Db.Scalar($"select count(*) from bills2 where id={offer}"));
             Assert.Equal(1L, Db.Scalar($"select count(*) from bill_transactions2 where bill_id={offer}"));
         }
-        finally
-        {
-            Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
-        }
+        finally { Db.DropUser(user, role); }
     }
 
     [Fact]
@@ -216,9 +211,7 @@ public class OffersTests
         string user = "t9e_" + Tag;
         int comp = Id($"insert into companies(name) values('{user}') returning id");
         int br = Id($"insert into branches(name, comp_id) values('{user}', {comp}) returning id");
-        int role = Id($"insert into roles(name) values('{user}') returning id");
-        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id=13");
-        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',{br},{comp},{role})");
+        int role = Db.User(user, "page_id=13", br, comp);
         try
         {
             var site = new Site();
@@ -230,7 +223,7 @@ public class OffersTests
         }
         finally
         {
-            Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
+            Db.DropUser(user, role);
             Db.Exec($"delete from branches where id={br}; delete from customers where comp_id={comp}; delete from companies where id={comp}");
         }
     }

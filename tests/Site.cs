@@ -193,6 +193,19 @@ public static class Db
         return command.ExecuteNonQuery();
     }
 
+    // A user (password "pw") of a branch and company, with a new role of its name holding the page privileges
+    // that `privileges` picks (a condition on page_privilege); returns the role's id. DropUser removes both.
+    public static int User(string name, string privileges, int branch = 1, int company = 1)
+    {
+        int role = Convert.ToInt32(Scalar($"insert into roles(name) values('{name}') returning id"));
+        Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where {privileges}");
+        Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{name}','pw','{name}',{branch},{company},{role})");
+        return role;
+    }
+
+    public static void DropUser(string name, int role) =>
+        Exec($"delete from users where username='{name}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
+
     // Waits until no query of the app runs for a while: pages start background work (stock and cost
     // rebuilds) that would otherwise change the data a following report reads.
     public static void WaitIdle()

@@ -308,9 +308,7 @@ public class StockTests
     {
         Db.WaitForSchema();
         string clerk = "clerk" + Tag;
-        int role = Id($"insert into roles(name) values('{clerk}') returning id");
-        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege");
-        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{clerk}','pw','{clerk}',1,1,{role})");
+        int role = Db.User(clerk, "true");
         try
         {
             var site = new Site();
@@ -326,10 +324,7 @@ public class StockTests
                 Assert.Equal(1L, Db.Scalar($"select count(*) from {(trType == 7 ? "bill_transactions2" : "bill_transactions")} where bill_id={id}"));
             }
         }
-        finally
-        {
-            Db.Exec($"delete from users where username='{clerk}'; delete from role_privilege where role_id={role}; delete from roles where id={role}");
-        }
+        finally { Db.DropUser(clerk, role); }
     }
 
     // Printing a voucher or a journal entry from its list clears its number: opening the print page again prints nothing.

@@ -321,9 +321,7 @@ public class TransactionsTests
     {
         Db.WaitForSchema();
         string user = Unique("t_list").Replace(' ', '_');
-        int role = Convert.ToInt32(Db.Scalar($"insert into roles(name) values('{user}') returning id"));
-        Db.Exec($"insert into role_privilege(role_id,page_priv_id) select {role},id from page_privilege where page_id in (2,3)");
-        Db.Exec($"insert into users(username,pw,name,br_id,comp_id,role_id) values('{user}','pw','{user}',1,1,{role})");
+        int role = Db.User(user, "page_id in (2,3)");
         try
         {
             var site = new Site();
@@ -337,7 +335,7 @@ public class TransactionsTests
                     site.PostBack(page, page.UniqueId("ASPxGridView1"), arg).AssertNoError();
             }
         }
-        finally { Db.Exec($"delete from users where username='{user}'; delete from role_privilege where role_id={role}; delete from roles where id={role}"); }
+        finally { Db.DropUser(user, role); }
     }
 
     [Fact]

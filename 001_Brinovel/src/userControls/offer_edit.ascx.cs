@@ -180,7 +180,7 @@ get_item_base_price(?,?,?)
 get_tax_value(?,?::numeric*?::numeric),
 ?,?)";
         object item = NewValues["item_id"], unit = NewValues["unit_id"], tax = NewValues["tax_id"], remark = NewValues["remark"] ?? "",
-            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())).ToString(), price = Math.Abs(double.Parse(NewValues["item_price"].ToString())).ToString();
+            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())), price = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
         int n = fn.excute_query_update_del(q, item, item, qty, qty, item, unit, price, curr.Value, remark, unit, item, unit, item, qty, tax,
             tax, qty, price, user_id, Session["session_id"]);
         if (n > 0)
@@ -211,7 +211,7 @@ tax_id=?,t_val=get_tax_value(?,?::numeric*?::numeric)
 
 where no_=? and session_id=? and user_id=?;";
         object item = NewValues["item_id"], unit = NewValues["unit_id"], tax = NewValues["tax_id"], remark = NewValues["remark"] ?? "",
-            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())).ToString(), price = Math.Abs(double.Parse(NewValues["item_price"].ToString())).ToString();
+            qty = Math.Abs(double.Parse(NewValues["qty"].ToString())), price = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
         string up = update_p_remarks();
         int n2 = fn.excute_query_update_del(q, item, item, unit, qty, qty, qty, item, unit, price, remark, item, unit, curr.Value, tax,
             tax, qty, price, user_id, Session["session_id"], Keys["id"], Session["session_id"], user_id);
@@ -333,8 +333,8 @@ where no_=? and session_id=? and user_id=?;";
 "get_disc_value(?, ?::numeric/(select count(*)::numeric from items_temp where session_id=? and user_id=?), (qty * price * u_val)::numeric)") +
 "   where session_id=? and user_id=?";
         int res = discount_type.Value.ToString() == "0"
-            ? fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val.ToString(), Session["session_id"], user_id)
-            : fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val.ToString(), Session["session_id"], user_id, Session["session_id"], user_id);
+            ? fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val, Session["session_id"], user_id)
+            : fn.excute_query_update_del(str, curr.Value, discount_type.Value, discount_type.Value, val, Session["session_id"], user_id, Session["session_id"], user_id);
         if (res > 0)
             refresh_gv();
     }
@@ -358,7 +358,7 @@ where no_=? and session_id=? and user_id=?;";
         string opt = hf_opt.Get("cbVal").ToString();
         object[] p = new object[30];
         p[0] = tr_id.Text;
-        p[1] = GetTotalSummaryValue_total().ToString();
+        p[1] = GetTotalSummaryValue_total();
         p[2] = remarks.Text;
         p[3] = doc_ref_no.Text;
         p[4] = date_.Text;
@@ -369,7 +369,7 @@ where no_=? and session_id=? and user_id=?;";
         p[10] = comp_id;
         p[11] = user_id;
         p[12] = Session["tr_type"];
-        p[13] = Math.Abs(double.Parse(GetTotalSummaryValue2().ToString())).ToString();
+        p[13] = Math.Abs(double.Parse(GetTotalSummaryValue2().ToString()));
         p[14] = discount_type.Value;
         p[15] = GetTotalSummaryValue3().ToString();
         p[16] = cus_name.Value;

@@ -217,7 +217,7 @@ private int insert_row(OrderedDictionary NewValues)
             ,?,?,?,?)
  ";
 
-       return db.excute_query_update_del(q6, p1[0], p1[1], p1[1], p1[2], p1[3].ToString(), p1[4], p1[5], p1[8], p1[10], p1[11], p1[12], p1[13], p1[14], p1[15]);        
+       return db.excute_query_update_del(q6, p1[0], p1[1], p1[1], p1[2], p1[3], p1[4], p1[5], p1[8], p1[10], p1[11], p1[12], p1[13], p1[14], p1[15]);        
     }
     private int update_row(OrderedDictionary NewValues, OrderedDictionary Keys)
     {
@@ -251,7 +251,7 @@ remarks=?,bill_id=?
 ,p_date=date(?),p_curr_id=?,p_remarks=?
 where no_=? and session_id=? and user_id=?;";
 
-        return db.excute_query_update_del(q6, p1[0], p1[1], p1[2], p1[3].ToString(), p1[4], p1[5], p1[8], p1[10], p1[11], p1[1], p1[12], p1[14], p1[16], p1[11], p1[10]);
+        return db.excute_query_update_del(q6, p1[0], p1[1], p1[2], p1[3], p1[4], p1[5], p1[8], p1[10], p1[11], p1[1], p1[12], p1[14], p1[16], p1[11], p1[10]);
 
         
     }
