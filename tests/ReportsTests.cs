@@ -104,7 +104,12 @@ public class ReportsTests : IDisposable
         page.Document.QuerySelectorAll("tr[data-vi] td").Any(c => c.TextContent.Trim() == text);
 
     // A double click on a grid row: focus it and call back "1" (the code opens what the row refers to).
-    static Page Open(Site site, Page page, int vi) => site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1", new Dictionary<string, string> { [Grid(page)] = vi.ToString() });
+    static Page Open(Site site, Page page, int vi)
+    {
+        var opened = site.PostBack(page, Grid(page), "CUSTOMCALLBACK|1", new Dictionary<string, string> { [Grid(page)] = vi.ToString() });
+        opened.AssertNoError(); // the document opens in its editor
+        return opened;
+    }
 
     static Dictionary<string, string> Dates(Page page, string from, string to = "") =>
         new() { [page.NameOf("f_date")] = from, [page.NameOf("t_date")] = to };

@@ -10,7 +10,7 @@
         case when a.discount_id=0 then coalesce((select round(100*sum(b.d_val)/nullif(sum(b.qty*b.u_val*(b.cost_price+b.sls_u_price)),0),2) from bill_transactions b where b.bill_id=a.id),0) else a.d_amount end as discount
         from bills a where a.id::text=? and a.tr_type=? and a.comp_id=?">
     <SelectParameters>
-        <asp:SessionParameter Name="bill_tr_id" SessionField="bill_tr_id" DefaultValue="0" />
+        <asp:SessionParameter Name="bill_tr_id" SessionField="bill_tr_id" DefaultValue="0" Type="String" />
         <asp:Parameter Name="tr_type" DefaultValue="1" />
         <asp:SessionParameter Name="comp_id" SessionField="comp_id" />
     </SelectParameters>

@@ -65,7 +65,7 @@ public partial class userControls_items_balance_details : mohaseb.ControlBase
     //***********************************
     protected void ASPxGridView1_CustomCallback(object sender, DevExpress.Web.ASPxGridViewCustomCallbackEventArgs e)
     { 
-            if (e.Parameters.Length > 0 && e.Parameters == "1")
+            if (e.Parameters.Length > 0 && e.Parameters == "1" && ASPxGridView1.FocusedRowIndex >= 0)
             {
                ASPxGridView.RedirectOnCallback(get_tr_url());
             }

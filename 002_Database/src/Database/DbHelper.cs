@@ -235,7 +235,7 @@ namespace DB
 				exception=exc.Message;
 
 				insert_log(exception+":"+sql.Replace("'","*"));
-				if (!(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
+				if (HttpContext.Current != null && !(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
 					HttpContext.Current.Response.Write(HttpUtility.HtmlEncode(exception+":"+sql)+"<br>");
 				return ret_;
 			}
@@ -257,7 +257,7 @@ namespace DB
 				exception=exc.Message;
 
 				insert_log(exception+":"+sql.Replace("'","*"));
-				if (!(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
+				if (HttpContext.Current != null && !(exception.Contains ("ERROR [42701]") || exception.Contains("ERROR [23505]")|| exception.Contains("ERROR [42P07]")||exception.Contains("ERROR [42710]")))
 					HttpContext.Current.Response.Write(HttpUtility.HtmlEncode(exception+":"+sql)+"<br>");
 				return ret_;
 			}
