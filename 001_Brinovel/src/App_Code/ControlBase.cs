@@ -60,36 +60,31 @@ namespace mohaseb
             return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
         }
 
-        private static string sql_value(string value)
-        {
-            return (value ?? "").Replace("'", "''");
-        }
-
         public int check_cus_exist(string name, string comp_id)
         {
-            return int.Parse(define_db().excute_query(string.Format("select count(*) from customers where name='{0}' and comp_id='{1}'", sql_value(name), sql_value(comp_id))) ?? "0");
+            return int.Parse(define_db().excute_query("select count(*) from customers where name=? and comp_id=?", name, comp_id) ?? "0");
         }
 
         public int check_item_exist(string name, string comp_id)
         {
-            return int.Parse(define_db().excute_query(string.Format("select count(*) from items where (name='{0}' or barcode='{0}') and comp_id='{1}'", sql_value(name), sql_value(comp_id))) ?? "0");
+            return int.Parse(define_db().excute_query("select count(*) from items where (name=? or barcode=?) and comp_id=?", name, name, comp_id) ?? "0");
         }
 
         public int check_curr_price_exist(string curr_id, string date)
         {
             if (curr_id == "0")
                 return 1;
-            return int.Parse(define_db().excute_query(string.Format("select count(*) from currency_price where curr_id='{0}' and date('{1}') between f_date and COALESCE(t_date,date('{1}'))", sql_value(curr_id), sql_value(date))) ?? "0");
+            return int.Parse(define_db().excute_query("select count(*) from currency_price where curr_id=? and date(?) between f_date and COALESCE(t_date,date(?))", curr_id, date, date) ?? "0");
         }
 
         public string get_sys_conf(string id)
         {
-            return define_db().excute_query(string.Format("select value_ from sys_conf where id='{0}'", sql_value(id))) ?? "";
+            return define_db().excute_query("select value_ from sys_conf where id=?", id) ?? "";
         }
 
         public string get_cus_id(string name, string comp_id)
         {
-            return define_db().excute_query(string.Format("select id from customers where name='{0}' and comp_id='{1}'", sql_value(name), sql_value(comp_id)));
+            return define_db().excute_query("select id from customers where name=? and comp_id=?", name, comp_id);
         }
     }
 
