@@ -1096,7 +1096,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
 					link.PrintingSystemBase.Document.RightToLeftLayout=true;
 					link.PrintingSystemBase.Document.AutoFitToPagesWidth = 1;
 					link.ExportToPdf(stream);
-					WriteResponse(page_.Response, stream.ToArray(), DispositionTypeNames.Attachment.ToString(),filename_);
+					WriteResponse(page_.Response, stream.ToArray(), DispositionTypeNames.Attachment,filename_);
 				}
 
 
