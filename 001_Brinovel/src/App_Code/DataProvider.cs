@@ -5,7 +5,7 @@ using System.Data;
 public static class DataProvider
 {
     // The units an item is sold in (its unit conversions), for the unit combo of the bill lines.
-    public static IEnumerable GetCities(int item_id)
+    public static IEnumerable GetUnits(int item_id)
     {
         List<object> units = new List<object>();
         DataTable dt = new DB.fun().Get_Data("select b.id,b.name,a.u_val from unit_item a,units b where a.unit_id=b.id and a.item_id=" + item_id + " order by a.u_val");

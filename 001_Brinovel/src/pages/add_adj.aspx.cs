@@ -80,7 +80,7 @@ public partial class pages_add_adj : PageBase
     [System.Web.Services.WebMethod()]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
 }

@@ -92,7 +92,7 @@ public partial class pages_add_bill : PageBase
     [WebMethod(EnableSession = true)]
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
    

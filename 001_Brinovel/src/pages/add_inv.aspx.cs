@@ -57,7 +57,7 @@ public partial class pages_add_inv : PageBase
     [WebMethod(EnableSession = true)]
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
     protected void Page_Load(object sender, EventArgs e)
     {

@@ -78,6 +78,6 @@ public partial class pages_add_move : PageBase
     [WebMethod(EnableSession = true)]
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 }

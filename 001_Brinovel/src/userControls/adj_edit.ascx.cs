@@ -711,7 +711,7 @@ DB.fun dbo = define_db();
         ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int item_id = GetCurrentCountry();
+        int item_id = GetCurrentItemId();
         string param = GetCurrentParam();
         if (item_id != -1)
         {
@@ -745,7 +745,7 @@ DB.fun dbo = define_db();
         }
     }
 
-    private int GetCurrentCountry()
+    private int GetCurrentItemId()
     {
         object value = null;
         if (h_item_id.TryGet("cbVal", out value))

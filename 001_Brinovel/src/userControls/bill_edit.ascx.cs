@@ -1307,7 +1307,7 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
     {
 
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int item_id = GetCurrentCountry();
+        int item_id = GetCurrentItemId();
         string param = GetCurrentParam();
         if (item_id != -1 )
         {
@@ -1339,7 +1339,7 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
     }
 
 
-    private int GetCurrentCountry()
+    private int GetCurrentItemId()
     {
         // Retrieve the current item ID specified at the client side.
         object value = null;

@@ -477,7 +477,7 @@ using System.Data;
         {
      
            ASPxComboBox comboBox = source as ASPxComboBox;
-            int currentID = GetCurrentCountry();
+            int currentID = GetCurrentItemId();
             String unit_param = GetCurrentParam();
 
             if (currentID != -1)
@@ -508,7 +508,7 @@ using System.Data;
 
 
 
-        int GetCurrentCountry()
+        int GetCurrentItemId()
         {
             object val = null;
             if (h_item_id.TryGet("cbVal", out val))

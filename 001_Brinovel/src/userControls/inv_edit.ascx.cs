@@ -638,7 +638,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 
         ASPxComboBox comboBox = source as ASPxComboBox;
 
-        int id = this.GetCurrentCountry();
+        int id = this.GetCurrentItemId();
         string p = this.GetCurrentParam();
         if (id != -1)
         {
@@ -664,7 +664,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
       
     }
     
-    private int GetCurrentCountry()
+    private int GetCurrentItemId()
     {
         object value = null;
         if (h_item_id.TryGet("cbVal", out value))

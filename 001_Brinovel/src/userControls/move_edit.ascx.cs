@@ -751,14 +751,14 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
        
         ASPxComboBox names = source as ASPxComboBox;
 
-        int country_id = GetCurrentCountry();
+        int item_id = GetCurrentItemId();
 
         string param = GetCurrentParam();
 
-        if (country_id != -1)
+        if (item_id != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = country_id.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id.ToString();
             names.DataSource = SqlDataSource_units;
             names.DataBind();
         }
@@ -779,7 +779,7 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
         }
     }
 
-    int GetCurrentCountry()
+    int GetCurrentItemId()
     {
         object fieldValue = null;
         if (h_item_id.TryGet("cbVal", out fieldValue))

@@ -603,7 +603,7 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
 
-        int itemid = GetCurrentCountry();
+        int itemid = GetCurrentItemId();
         if (itemid != -1)
         {
             SqlDataSource_units.SelectParameters["item_id"].DefaultValue = itemid.ToString();
@@ -627,7 +627,7 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
             }
         }
     }
-    int GetCurrentCountry()
+    int GetCurrentItemId()
     {
         object cbValue = null;
         if (h_item_id.TryGet("cbVal", out cbValue))

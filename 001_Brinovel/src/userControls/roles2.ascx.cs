@@ -14,7 +14,7 @@ using mohaseb;
 
 public partial class userControls_roles2 : mohaseb.ControlBase
 {
-    public static DataView GetData(int reportsTo, object comp_id)
+    public static DataView GetData(int parent_id, object comp_id)
     {
         System.Web.UI.WebControls.SqlDataSource ds = new System.Web.UI.WebControls.SqlDataSource();
         ds.ConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString;
@@ -27,7 +27,7 @@ union
 select 
 id as acc_id, name as acc_name, parent_id::text,
 (select b.name from account_tree b where b.id = a.parent_id ) acc_parent,'رئيسي' acc_type,'' phone,'' email,'' address
-  from account_tree a where a.parent_id={2}  order by  acc_id ", reportsTo,comp_id, reportsTo);
+  from account_tree a where a.parent_id={2}  order by  acc_id ", parent_id,comp_id, parent_id);
         return ds.Select(DataSourceSelectArguments.Empty) as DataView;
     }
     protected void Page_Load(object sender, EventArgs e)

@@ -16,25 +16,25 @@ public partial class userControls_users : System.Web.UI.UserControl {
 		if (!grid.IsEditing || e.Column.FieldName != "br_id")
 			return;
 		ASPxComboBox cmb = e.Editor as ASPxComboBox;
-		cmb.Callback += new CallbackEventHandlerBase(cmbCity_OnCallback);
+		cmb.Callback += new CallbackEventHandlerBase(cmbBranch_OnCallback);
 		if (e.KeyValue == DBNull.Value || e.KeyValue == null)
 			return;
 		object value = grid.GetRowValuesByKeyValue(e.KeyValue, new string[] { "comp_id" });
 		if (value == DBNull.Value)
 			return;
-		int country = (int)value;
-		FillCityCombo(cmb, country);
+		int comp_id = (int)value;
+		FillBranchCombo(cmb, comp_id);
 	}
-	protected void FillCityCombo(ASPxComboBox cmb, int country) {
-		if (string.IsNullOrEmpty(country.ToString()))
+	protected void FillBranchCombo(ASPxComboBox cmb, int comp_id) {
+		if (string.IsNullOrEmpty(comp_id.ToString()))
 			return;
-		SqlDataSource_branches.SelectParameters["comp_id"].DefaultValue = country.ToString();
+		SqlDataSource_branches.SelectParameters["comp_id"].DefaultValue = comp_id.ToString();
 		cmb.DataBindItems();
 	}
-	private void cmbCity_OnCallback(Object source, CallbackEventArgsBase e) {
-		int country = -1;
-		Int32.TryParse(e.Parameter, out country);
-		FillCityCombo(source as ASPxComboBox, country);
+	private void cmbBranch_OnCallback(Object source, CallbackEventArgsBase e) {
+		int comp_id = -1;
+		Int32.TryParse(e.Parameter, out comp_id);
+		FillBranchCombo(source as ASPxComboBox, comp_id);
 	}
 
 	protected void grid_InitNewRow(object sender, DevExpress.Web.Data.ASPxDataInitNewRowEventArgs e) {
