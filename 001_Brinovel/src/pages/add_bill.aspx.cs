@@ -68,7 +68,7 @@ public partial class pages_add_bill : PageBase
         }
 
         double w_price = 0;
-        w_price = MyDB.get_item_price(item_id_, curr_name_, int.Parse("2"), is_back_, is_back_ ? b_tr_id : "0", int.Parse("2"),unit_name_);
+        w_price = MyDB.get_item_price(item_id_, curr_name_, (int)DB.BillType.BUY_BILL, is_back_, is_back_ ? b_tr_id : "0", (int)DB.BillType.BUY_BILL,unit_name_);
 
 
         return new string[] { b.ToString(), i.ToString(),w_price.ToString() };
