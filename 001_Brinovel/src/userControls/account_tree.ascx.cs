@@ -22,7 +22,6 @@ using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 using DevExpress.Data;
 using mohaseb;
-using MenuItem = DevExpress.Web.MenuItem;
 
 public partial class userControls_account_tree : ControlBase
 {
@@ -63,9 +62,9 @@ id as acc_id, name as acc_name, parent_id::text,
     {
         reset_sessions_info();
         VerifyPermission(1);
-        ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
-        ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import")).ClientVisible = pageAdd;
-        ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible = pageAdd;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
         comp_id = Session["comp_id"].ToString();
         user_id = Session["user_id"].ToString();
         this.ASPxComboBox1.DataBind();

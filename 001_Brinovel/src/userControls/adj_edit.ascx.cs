@@ -490,14 +490,14 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         if (affected_rows > 0)
         {
 
-            ((Dictionary<string, object>)ASPxCallbackPanel1.JSProperties)["cp_bill_succ"] = true;
+            ASPxCallbackPanel1.JSProperties["cp_bill_succ"] = true;
             tr_id.Text = "";
                 reset_fields(true);            
                 refresh_gv();
                 item_qty_thread();
             }
             else
-            { ((Dictionary<string, object>)ASPxCallbackPanel1.JSProperties)["cp_error"] = true; }
+            { ASPxCallbackPanel1.JSProperties["cp_error"] = true; }
            
         
         if (Context.Items["prevPage"] != null)
@@ -624,8 +624,8 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
                 Session["adj_tr_id"] = tr_id.Text;
                 Session["tr_type"] =4;
          
-                ((Dictionary<string, object>)ASPxCallbackPanel1.JSProperties)["cp_redirect"] = true; ;
-         ((Dictionary<string, object>)ASPxCallbackPanel1.JSProperties)["cp_redirect_url"] = "print_adj.aspx"; ;
+                ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
+         ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_adj.aspx";
                 return;
             }
             else if (e.Parameter.ToString().Equals("7"))
@@ -737,8 +737,8 @@ DB.fun dbo = define_db();
                     Session["r_tr_id"] = "0";
                     double item_price = db0.get_item_price(xx[1], "0", int.Parse(Session["tr_type"].ToString()), false, Session["r_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), xx[2]);
                     double item_qty = 1d;
-                    ((Dictionary<string, object>)comboBox.JSProperties)["cpPrice"] = item_price;
-                    ((Dictionary<string, object>)comboBox.JSProperties)["cpQty"] = item_qty;
+                    comboBox.JSProperties["cpPrice"] = item_price;
+                    comboBox.JSProperties["cpQty"] = item_qty;
                 }
             }
 

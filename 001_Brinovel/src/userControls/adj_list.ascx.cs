@@ -27,9 +27,9 @@ public partial class userControls_adj_list : mohaseb.ControlBase
 
 
        
-        ((DevExpress.Web.MenuItem)(ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New"))).ClientVisible = pageAdd;
-        ((DevExpress.Web.MenuItem)(ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit"))).ClientVisible = pageEdit;
-        ((DevExpress.Web.MenuItem)(ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete"))).ClientVisible = pageDelete;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
+        ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = pageDelete;
         Session["tr_type"] = 4;
 
         ASPxGridView1.DataBind();

@@ -24,9 +24,9 @@ public partial class userControls_daily_list : mohaseb.ControlBase
             reset_sessions_info();
             VerifyPermission(3);
 
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = pageDelete;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = pageDelete;
             ASPxGridView1.DataBind();
         }
     }

@@ -82,7 +82,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
                           for (int j = 1; j <= colCount && j < values.Length; j++)
                           {
                               Range cell = excelWorksheet.Cells[i, j] as Range;
-                              string tmp=(cell.get_Value(Type.Missing) == null) ? "" : cell.get_Value(Type.Missing).ToString().Trim() as string;
+                              string tmp=(cell.get_Value(Type.Missing) == null) ? "" : cell.get_Value(Type.Missing).ToString().Trim();
                               values[j - 1] = tmp.Replace("'", "''");
                           }
                           string query = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values('{0}',

@@ -265,7 +265,7 @@ using System.Data;
             if (Session["tr_type"] == null || Session["tr_type"].ToString() == "1")
             {
                 this.ASPxFormLayout1.FindItemOrGroupByName("form_title").Caption = "فاتورة بيع";
-                ((DevExpress.Web.LayoutItem)this.ASPxFormLayout1.FindItemOrGroupByName("l_cus_name")).Caption = "العميل";
+                this.ASPxFormLayout1.FindItemOrGroupByName("l_cus_name").Caption = "العميل";
 
             }
             else

@@ -771,17 +771,17 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     }
     protected object GetTotalSummaryValue1()
     {
-        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First<ASPxSummaryItem>(i => i.Tag == "C1_Sum");
+        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First(i => i.Tag == "C1_Sum");
         return Math.Abs(double.Parse(ASPxGridView1.GetTotalSummaryValue(item).ToString()));
     }
     protected object GetTotalSummaryValue2()
     {
-        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First<ASPxSummaryItem>(i => i.Tag == "C2_Sum");
+        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First(i => i.Tag == "C2_Sum");
         return double.Parse(ASPxGridView1.GetTotalSummaryValue(item).ToString());
     }
     protected object GetTotalSummaryValue3()
     {
-        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First<ASPxSummaryItem>(i => i.Tag == "C3_Sum");
+        ASPxSummaryItem item = ASPxGridView1.TotalSummary.First(i => i.Tag == "C3_Sum");
         return Math.Abs(double.Parse(ASPxGridView1.GetTotalSummaryValue(item).ToString()));
     }
     protected void btnAdd_Load(object sender, EventArgs e)

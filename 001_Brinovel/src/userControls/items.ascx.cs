@@ -23,10 +23,10 @@ public partial class userControls_items : mohaseb.ControlBase
             hf.Set("cbVal", "0");
            
             VerifyPermission(9);
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
 
             ASPxComboBox1.DataBind();
             ASPxComboBox1.SelectedIndex = 0;

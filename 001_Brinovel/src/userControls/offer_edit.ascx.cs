@@ -371,7 +371,7 @@ where no_=? and session_id=? and user_id=?;";
         p[12] = Session["tr_type"];
         p[13] = Math.Abs(double.Parse(GetTotalSummaryValue2().ToString()));
         p[14] = discount_type.Value;
-        p[15] = GetTotalSummaryValue3().ToString();
+        p[15] = GetTotalSummaryValue3();
         p[16] = cus_name.Value;
         p[17] = curr.Value;
         p[18] = br_name.Value;

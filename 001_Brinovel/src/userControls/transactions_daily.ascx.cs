@@ -385,7 +385,7 @@ where no_=? and session_id=? and user_id=?;";
         DB.fun.sql_p q6 = new DB.fun.sql_p(@"update tr_p_temps set
 p_amount=?,p_remarks=?,p_ref_no=?,p_date=date(?),date_=date(?),bill_id=?
 where p_id=? and session_id=? and user_id=?
-", p1[1].ToString(), p1[2], p1[3], p1[4], p1[4], p1[5], p1[0], p1[8], p1[9]);
+", p1[1], p1[2], p1[3], p1[4], p1[4], p1[5], p1[0], p1[8], p1[9]);
         
         DB.fun.sql_p q7 = new DB.fun.sql_p(@"delete from transactions 
 where p_id=? and comp_id=? and bill_id=-2 and p_id<>0 
