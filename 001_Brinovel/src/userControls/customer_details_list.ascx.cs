@@ -276,13 +276,13 @@ public partial class userControls_customer_details_list : mohaseb.ControlBase
         string tr_url = "";
         int bill_id = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "bill_id" }).ToString());
         int bill_tr_type = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "bill_tr_type" }).ToString());
-        if (bill_id > 0 && (bill_tr_type == 1 || bill_tr_type == 2))
+        if (bill_id > 0 && (bill_tr_type == (int)DB.BillType.SALE_BILL || bill_tr_type == (int)DB.BillType.BUY_BILL))
         {
             Session["tr_type"] = bill_tr_type;
             Session["bill_tr_id"] = bill_id;
             tr_url = "add_bill.aspx?t=" + Session["tr_type"];
         }
-        else if (bill_id > 0 && bill_tr_type == 4)
+        else if (bill_id > 0 && bill_tr_type == (int)DB.BillType.ADJUST)
         {
 
             Session["tr_type"] = bill_tr_type;
