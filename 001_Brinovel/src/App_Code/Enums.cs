@@ -7,7 +7,7 @@ public enum Session_item { user_profile_adj = 7 }
 
 public enum UserControlPermissionNames { move = 6 }
 
-// Callback parameters of the opening-balance form besides 1/-1 (credit/debit).
+// Callback parameters of the opening-balance form besides 1/-1 (debit/credit).
 public enum js_mode { Update = 2, Delete = 3, Back = -200, Refresh = -300 }
 
 namespace mohaseb

@@ -81,11 +81,11 @@ public partial class userControls_adj_edit : mohaseb.ControlBase
         DB.fun dbo = define_db();
         dbo.recreate_items_calc();
         int sal_id = 0;
-        bool is_pharmacy = false;
+        bool is_edit = false;
 
         if(Session["adj_tr_id"] != null && Session["adj_tr_id"].ToString()!="")
             sal_id = int.Parse(Session["adj_tr_id"].ToString());
-        Session["item_balance"] = dbo.update_item_qty_balance(sal_id, 0, int.Parse(br_name.Value.ToString()), 1, false, is_pharmacy, Session["user_id"].ToString(), Session["session_id"].ToString());
+        Session["item_balance"] = dbo.update_item_qty_balance(sal_id, 0, int.Parse(br_name.Value.ToString()), 1, false, is_edit, Session["user_id"].ToString(), Session["session_id"].ToString());
     }
     public void hide_controls(bool b)
     {        

@@ -62,10 +62,10 @@ using System.Data;
            
                 DB.fun db = define_db();
                 int reference = 0;
-                Boolean unit_changeable = false;
+                Boolean is_edit = false;
                 if (Session["inv_tr_id"] != null && Session["inv_tr_id"].ToString() != "")
                     reference = Int32.Parse(Session["inv_tr_id"].ToString());
-                Session["item_balance"] = db.update_item_qty_balance(reference,0,int.Parse(br_name.Value.ToString()), 1, false, unit_changeable, Session["user_id"].ToString(), Session["session_id"].ToString());
+                Session["item_balance"] = db.update_item_qty_balance(reference,0,int.Parse(br_name.Value.ToString()), 1, false, is_edit, Session["user_id"].ToString(), Session["session_id"].ToString());
 
         }
         public void hide_controls(Boolean b)

@@ -80,9 +80,9 @@ public partial class userControls_inv_edit : ControlBase
     {
         DB.fun f = define_db();
         int id = 0;
-        bool is_inv_ = false;
+        bool is_edit = false;
         if (Session["inv_tr_id"] != null && Session["inv_tr_id"].ToString() != "") id = int.Parse(Session["inv_tr_id"].ToString());
-        Session["item_balance"] = f.update_item_qty_balance(id, 0, int.Parse(br_name.Value.ToString()), 1, false, is_inv_, Session["user_id"].ToString(), Session["session_id"].ToString());
+        Session["item_balance"] = f.update_item_qty_balance(id, 0, int.Parse(br_name.Value.ToString()), 1, false, is_edit, Session["user_id"].ToString(), Session["session_id"].ToString());
     }
     public void hide_controls(bool b)
     {
@@ -389,7 +389,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};"
             return;
         }
         if (ASPxGridView1.VisibleRowCount == 0) return;
-        bool noError = hf_opt.Get("cbVal").ToString() == "1";
+        bool isNew = hf_opt.Get("cbVal").ToString() == "1";
         object[] queryParameters = new object[30];
         queryParameters[0] = tr_id.Text;
         queryParameters[1] = GetTotalSummaryValue1();

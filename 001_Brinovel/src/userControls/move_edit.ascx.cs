@@ -94,12 +94,12 @@ public partial class userControls_move_edit : ControlBase
         DB.fun db = define_db();
 
         int tr_id = 0;
-        bool base_qty_only = false;
+        bool is_edit = false;
         if (Session["move_tr_id"]!=null && Session["move_tr_id"].ToString()!="")
             tr_id = int.Parse(Session["move_tr_id"].ToString());
 
         Session["item_balance"] = db.update_item_qty_balance
-            (tr_id, 0, int.Parse(br_name.Value.ToString()), 1, false, base_qty_only,Session["user_id"].ToString(), Session["session_id"].ToString());
+            (tr_id, 0, int.Parse(br_name.Value.ToString()), 1, false, is_edit,Session["user_id"].ToString(), Session["session_id"].ToString());
 
     }
 

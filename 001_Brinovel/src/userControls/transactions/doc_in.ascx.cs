@@ -179,7 +179,7 @@ public partial class userControls_transactions_doc_in : mohaseb.ControlBase
         DB.fun.sql_p query1 = new DB.fun.sql_p(@"delete from tr_p_temps where p_id=? and session_id=? 
 and check_user(user_id,?) ",tr_id_, session_id, user_id_);
 
-        DB.fun.sql_p text = new DB.fun.sql_p(@"
+        DB.fun.sql_p query2 = new DB.fun.sql_p(@"
 insert into tr_p_temps(p_id,p_amount,date_,p_date,p_remarks,p_ref_no 
              ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,tr_type,cash_id
              ,curr_price,p_curr_price,curr_mod ,param1,param2,session_id,user_id) 
@@ -192,7 +192,7 @@ where bill_id=-3 and p_id=? and comp_id=? and check_user(r_user_id,?)
 
 ", session_id, user_id_, tr_id_, comp_id_, user_id_, tr_type_);
 
-        db1.ExecuteTransaction(new object[] { query1, text });
+        db1.ExecuteTransaction(new object[] { query1, query2 });
         delete_cash_transactions();
 
     }

@@ -150,7 +150,7 @@ public partial class userControls_transactions_opening : mohaseb.ControlBase
     }
 
 
-    protected void add_tran(string bill_id)
+    protected void add_tran(string mode)
     {
         get_user_info();
         DB.fun db = define_db();
@@ -159,7 +159,7 @@ public partial class userControls_transactions_opening : mohaseb.ControlBase
             ASPxWebControl.RedirectOnCallback("/pages/contact_us.aspx");
             return;
         }
-        if (bill_id.Equals(((int)js_mode.Update).ToString()))
+        if (mode.Equals(((int)js_mode.Update).ToString()))
         {
             object[] arr_current_bill = new object[]
             {
@@ -201,7 +201,7 @@ comp_id={7},
             refresh_gv();
             return;
         }
-        if (bill_id.Equals(((int)js_mode.Delete).ToString()))
+        if (mode.Equals(((int)js_mode.Delete).ToString()))
         {
 
             object[] arr_current_bill = new object[]
@@ -229,7 +229,7 @@ and bill_id=-1 and check_user(r_user_id,{2})", arr_current_bill);
         {
             acc_name.Value,
             date_.Text,
-            bill_id,//bill_type
+            mode,//bill_type
             Math.Abs(double.Parse(amount.Text)),//the amount is always positive
             remarks.Text,
             "-1",//bill number will not be inserted
