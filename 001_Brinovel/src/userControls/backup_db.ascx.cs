@@ -79,10 +79,10 @@ public partial class userControls_backup_db : mohaseb.ControlBase
         string path_ = Path.GetFullPath(e.UploadedFile.FileName);
         string description_ = e.UploadedFile.FileName;
         string imagename_ = Path.GetFileName(path_);
-        string filename_ = Path.GetExtension(e.UploadedFile.FileName);
+        string extension_ = Path.GetExtension(e.UploadedFile.FileName);
 
-        string savepath_ = Path.ChangeExtension("bk_db", filename_);
-        string fileSavePath = UploadDirectory + savepath_;
+        string savename_ = Path.ChangeExtension("bk_db", extension_);
+        string fileSavePath = UploadDirectory + savename_;
 
         
      

@@ -40,11 +40,11 @@ public partial class userControls_excel_import : ControlBase
     protected void ASPxUploadControl2_FileUploadComplete(object sender, DevExpress.Web.FileUploadCompleteEventArgs e)
     {
         string file_extn = Path.GetExtension(e.UploadedFile.FileName);
-        string extesion1 = System.IO.Path.GetRandomFileName();
+        string random_name = System.IO.Path.GetRandomFileName();
 
-        string extesion2 = System.IO.Path.ChangeExtension(extesion1, file_extn);
+        string saved_name = System.IO.Path.ChangeExtension(random_name, file_extn);
 
-        string path = UploadDirectory + extesion2;
+        string path = UploadDirectory + saved_name;
 
         string file_name = MapPath(path);
         e.UploadedFile.SaveAs(file_name);
