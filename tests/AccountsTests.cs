@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 6: chart of accounts (tree and grid), accounts list with balances, Excel import of accounts.
+// Chart of accounts (tree and grid), accounts list with balances, Excel import of accounts.
 public class AccountsTests
 {
     static Site Login() { Db.WaitForSchema(); var site = new Site(); site.Login(); return site; }

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 7: sales and purchase bills (editor, rules, returns, popups), the bills list, the bill print and the receipt.
+// Sales and purchase bills (editor, rules, returns, popups), the bills list, the bill print and the receipt.
 public class BillsTests
 {
     static readonly string Tag = Guid.NewGuid().ToString("N")[..6];

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Brinovel.Tests;
 
-// Issue 5: items, units, unit conversions, sale prices, currencies and rates, Excel import of items.
+// Items, units, unit conversions, sale prices, currencies and rates, Excel import of items.
 public class ItemsTests
 {
     static readonly string Tag = Guid.NewGuid().ToString("N")[..6];

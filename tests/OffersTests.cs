@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 9: price offers (quotations): the offer editor, its page methods, the offers list and the offer print.
+// Price offers (quotations): the offer editor, its page methods, the offers list and the offer print.
 public class OffersTests
 {
     static readonly string Tag = Guid.NewGuid().ToString("N")[..6];

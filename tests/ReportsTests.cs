@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 11: financial and stock reports, account statements, other reports, grid export.
+// Financial and stock reports, account statements, other reports, grid export.
 // Documents are inserted the way the editors' save code writes them (bill_edit, move_edit, adj_edit, doc_in,
 // transactions_daily, opening), dated in 2031 so that date ranges isolate them.
 public class ReportsTests : IDisposable

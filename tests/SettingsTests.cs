@@ -2,7 +2,7 @@ using System.Text;
 
 namespace Brinovel.Tests;
 
-// Issue 4: settings (pages/others.aspx), the error log (pages/logs.aspx), backup and restore (pages/backup_db.aspx).
+// Settings (pages/others.aspx), the error log (pages/logs.aspx), backup and restore (pages/backup_db.aspx).
 public class SettingsTests
 {
     const string Uc = "ctl00$ContentPlaceHolder1$uc_test$";

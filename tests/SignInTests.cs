@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 3: sign in, the frames and navigation, home, licence and notice pages, account pages.
+// Sign in, the frames and navigation, home, licence and notice pages, account pages.
 public class SignInTests
 {
     public SignInTests() { Db.WaitForSchema(); }

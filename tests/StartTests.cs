@@ -1,6 +1,6 @@
 namespace Brinovel.Tests;
 
-// Issue 2: the site builds, starts on an empty database and builds its own schema.
+// The site builds, starts on an empty database and builds its own schema.
 public class StartTests
 {
     [Fact]

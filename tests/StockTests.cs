@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace Brinovel.Tests;
 
-// Issue 8: stock transfers, adjustments, inventory counts and posting count differences (editors, lists, prints).
+// Stock transfers, adjustments, inventory counts and posting count differences (editors, lists, prints).
 public class StockTests
 {
     static readonly string Tag = Guid.NewGuid().ToString("N")[..6];

@@ -2,7 +2,7 @@ using Fields = System.Collections.Generic.Dictionary<string, string>;
 
 namespace Brinovel.Tests;
 
-// Issue 10: receipt and payment vouchers, journal entries, opening balances, their lists and prints.
+// Receipt and payment vouchers, journal entries, opening balances, their lists and prints.
 public class TransactionsTests
 {
     const string Uc = "ctl00$ContentPlaceHolder1$uc_test$";

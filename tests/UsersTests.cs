@@ -1,6 +1,6 @@
 namespace Brinovel.Tests;
 
-// Issue 4: pages/users.aspx (user_setting: companies and branches, roles and privileges, users).
+// The users page (pages/users.aspx, user_setting): companies and branches, roles and privileges, users.
 public class UsersTests
 {
     const string Uc = "ctl00$ContentPlaceHolder1$uc_test$";
