@@ -612,7 +612,6 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             else if (e.Parameter.ToString().Equals("4"))
             {
                 //tr type changed
-                _ = ASPxRadioButtonList2.Value.ToString() == "1";
 
                 set_doc_no(true);
                 update_doc_total(true);                
